@@ -1,0 +1,21 @@
+namespace com.belterel.dev.Interop.Impl
+{
+    public enum eGUITableType
+    {
+        GT_ACTIVITYTYPES = 1,
+        GT_CHARACTERISTICS = 2,
+        GT_CHARACTERISTICGROUPS = 3,
+        GT_INPUTASSISTANCE = 4,
+        GT_INPUTASSISTANCEGROUPS = 5,
+
+        GT_ACTIVITYTYPES_NOTICE = 11,
+
+        GT_CHARACTERISTICS_NOTICE = 21,
+
+        GT_INPUTASSISTANCE_NOTICE = 41,
+        GT_INPUTASSISTANCE_DEFAULTNOTICE = 42,
+        GT_INPUTASSISTANCE_MERGETARGETS = 43
+
+
+    }
+}

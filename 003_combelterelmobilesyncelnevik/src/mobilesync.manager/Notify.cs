@@ -1,0 +1,4 @@
+namespace com.belterel.mobilesync
+{
+    public delegate void Notify(string message);
+}

@@ -1,0 +1,8 @@
+namespace com.belterel.mobilesync.davconnector
+{
+    public class DavConnectorSettings
+    {
+        public string CompanyUrl { get; set; }
+        public string BaikalUrl { get; set; }
+    }
+}
