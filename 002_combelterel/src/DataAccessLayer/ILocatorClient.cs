@@ -1,16 +1,12 @@
 using System;
 using com.belterel.dal.BelteRelDAL.Base;
-using com.belterel.dal.BelteRelDAL.Daos.Data;
-using com.belterel.dal.BelteRelDAL.Daos.FFDb.Control;
 using com.belterel.dal.BelteRelDAL.Daos.FFDb.Manager;
-using com.belterel.dal.BelteRelDAL.Model;
 
 namespace com.belterel.dal.BelteRelDAL
 {
 	using com.belterel.models;
-	using com.belterel.dal.BelteRelDAL.Base.FFDb;
 
-	public delegate object RequestDaoHandler(object sender, Type type);
+    public delegate ILocatorClient RequestDaoHandler(object sender, Type RequestedType);
 	public delegate User RequestCurrentUserHandler(object sender);
 	public delegate BasicSetting RequestCompanySettingsHandler(object sender);
 	public delegate DataManager RequestDataManagerHandler(object sender);
@@ -26,6 +22,8 @@ namespace com.belterel.dal.BelteRelDAL
 
 		DataManager DataManager { get; }
 		bool IsAclOff { get; }
+
+        IVersionDao VersionDao { get; }
     }
 }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using com.belterel.dal.ConnectionHandler;
-using com.belterel.dal.ConnectionHandler.Helper;
 using com.belterel.dal.BelteRelDAL;
 using com.belterel.dal.BelteRelDAL.Base;
 using com.belterel.dal.BelteRelDAL.Daos;

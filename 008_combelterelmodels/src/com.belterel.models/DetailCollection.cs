@@ -1,7 +1,8 @@
 using System;
 using System.Collections.Generic;
+using com.belterel.models.Base;
 
-namespace com.belterel.models.Base
+namespace com.belterel.models
 {
     /// <summary>
     /// The details of one main table entry

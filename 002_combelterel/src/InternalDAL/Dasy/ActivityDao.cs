@@ -9,6 +9,7 @@ using com.belterel.dal.BelteRelDAL.Base.Generic;
 using com.belterel.dal.BelteRelDAL.Daos.Generics;
 using com.belterel.models;
 using com.belterel.models.Enums;
+using SubModels = com.belterel.models.SubModels;
 
 namespace com.belterel.dal.BelteRelDAL.Daos {
     internal class ActivityDao : GenericMainDao<Activity>, IActivityDao {

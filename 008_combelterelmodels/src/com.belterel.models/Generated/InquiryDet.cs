@@ -11,5 +11,13 @@ namespace com.belterel.models
         [DataMember]
         [Column("ANF_DSN")]
         public override Guid MainTableDsn { get; set; }
+
+        [DataMember]
+        [Column("FMUSS")]
+        public bool IsMandatoryField { get; set; }
+
+        [DataMember]
+        [Column("GEWICHTUNG")]
+        public int Weighting { get; set; }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using com.belterel.models.attributes.HelperToDB;
 using com.belterel.models.Base;
 
 namespace com.belterel.models.attributes

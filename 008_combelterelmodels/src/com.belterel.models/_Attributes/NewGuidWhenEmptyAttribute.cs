@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using com.belterel.models.attributes.HelperToDB;
 
 namespace com.belterel.models.attributes
 {

@@ -124,7 +124,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos.Utils
                             helperAttributes.Add(primaryKeyAttribute);
 
                         if (dbVersionAttribute != null)
-                            if (dbVersionAttribute.MatchMode == eMatchMode.NewerVersion ? !versionDao.IsNewerVersion(dbVersionAttribute.DBVersion) : !versionDao.IsNewerVersionOrEquals(dbVersionAttribute.DBVersion))
+                            if (dbVersionAttribute.MatchMode == eMatchMode.IsNewer ? !versionDao.IsNewerVersion(dbVersionAttribute.DBVersion) : !versionDao.IsNewerVersionOrEquals(dbVersionAttribute.DBVersion))
                                 continue;
 
                         var obj = new AttributeContainer()

@@ -7,6 +7,7 @@ using System;
 using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
+using Enums = com.belterel.models.Enums;
 
 namespace com.belterel.dal.BelteRelDAL.Daos
 {

@@ -1,7 +1,6 @@
 using com.belterel.dal.Constants;
 using com.belterel.dal.BelteRelDAL.Base;
 using com.belterel.dal.BelteRelDAL.Daos.FFDb;
-using com.belterel.dal.BelteRelDAL.Daos.Queries;
 using com.belterel.models;
 using com.belterel.models.Base;
 using System;

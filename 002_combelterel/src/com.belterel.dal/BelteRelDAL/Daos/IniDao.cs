@@ -1,7 +1,5 @@
 using com.belterel.dal.BelteRelDAL.Base;
-using com.belterel.dal.BelteRelDAL.Base.IDB;
 using com.belterel.dal.BelteRelDAL.Daos.FFDb;
-using com.belterel.models.Constants.Enums;
 using com.belterel.models.Enums;
 using System;
 using System.Data;

@@ -2,9 +2,7 @@
 
 using com.belterel.dal.BelteRelDAL.Base;
 using com.belterel.dal.BelteRelDAL.Daos.Generics;
-using com.belterel.dal.BelteRelDAL.Daos.InquirySearching;
 using com.belterel.models;
-using com.belterel.models.Constants.Enums;
 using com.belterel.utils;
 
 #endregion Including

@@ -1,3 +1,4 @@
+using com.belterel.models.attributes;
 namespace com.belterel.models.attributes.HelperToDB
 {
     /// <summary>

@@ -1,3 +1,4 @@
+using com.belterel.models.attributes;
 using System;
 using System.Reflection;
 

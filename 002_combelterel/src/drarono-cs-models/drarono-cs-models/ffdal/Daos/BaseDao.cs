@@ -175,6 +175,35 @@ namespace com.belterel.dal.BelteRelDAL.Daos
 
         }
 
+        /// <summary>
+        /// Maps the columns of the row onto the properties of the data object, through their converters
+        /// </summary>
+        protected virtual T MapToDataObject(DataRow row, T dataObject)
+        {
+            foreach (var propEntry in AttributeHelper.GetPropertyAttributes<T>(VersionDao))
+            {
+                if (!propEntry.Key.CanWrite || !row.Table.Columns.Contains(propEntry.Value.ColumnName))
+                    continue;
+
+                var propValue = GetValueFromRow(row, propEntry);
+                ApplyConverterToModel(dataObject, row, propEntry.Key, propEntry.Value, ConverterWay.DBToModel, ref propValue, out bool continueLoop);
+                if (continueLoop)
+                    continue;
+
+                if (propEntry.Value.ShouldStoreInBag && dataObject is BaseModel bagModel)
+                    bagModel.PropertyBag[propEntry.Key] = propValue;
+
+                propEntry.Key.SetValue(dataObject, propValue);
+            }
+
+            if (dataObject is MainBaseModel model)
+                model.ModifiedWasChanged = false;
+
+            InitLazyFields(dataObject);
+            return dataObject;
+        }
+
+
         protected virtual void MapToDatabase(T dataObject)
         {
         }

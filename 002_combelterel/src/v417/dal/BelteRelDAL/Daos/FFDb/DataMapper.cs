@@ -316,7 +316,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos.FFDb {
         /// </summary>
         /// <param name="value"></param>
         /// <returns></returns>
-        public static object Map(DateTime value) {
+        public static object Map(this DateTime value) {
 
             if(value == DateTime.MinValue) {
                 return DBNull.Value;

@@ -41,7 +41,7 @@ namespace com.belterel.models
                 case nameof(Document): return CreateDocument;
                 case nameof(Inquiry): return CreateInquiry;
                 case nameof(Estate): return CreateEstate;
-                case "Contract": return CreateContract;
+                case nameof(Contract): return CreateContract;
                 default: return true;
             }
         }

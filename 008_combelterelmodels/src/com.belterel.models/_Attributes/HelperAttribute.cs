@@ -1,7 +1,7 @@
 using System;
 using System.Reflection;
 
-namespace com.belterel.models.attributes.HelperToDB
+namespace com.belterel.models.attributes
 {
     /// <summary>
     /// Base of the attributes that prepare a property's value before it is written to the database

@@ -1,7 +1,7 @@
 using System;
 using com.belterel.models.Base;
 
-namespace com.belterel.models.attributes.HelperToDB
+namespace com.belterel.models.attributes
 {
     /// <summary>
     /// Generates the BELTEREL ID (Kennung) of a new entry

@@ -1,0 +1,9 @@
+using com.belterel.dal.BelteRelDAL.Base.Generic;
+using com.belterel.models;
+
+namespace com.belterel.dal.BelteRelDAL.Base
+{
+    public interface IActivityCharacteristicDao : IGenericCharacteristicDao<Characteristic>
+    {
+    }
+}
