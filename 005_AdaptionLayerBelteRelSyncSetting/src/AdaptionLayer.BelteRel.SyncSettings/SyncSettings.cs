@@ -74,7 +74,7 @@ namespace com.belterel.mobilesync.configuration
         {
             _dal = dal;
             string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            path += "\\SyncSettings.xml";
+            path = Path.Combine(path, "SyncSettings.xml");
 
             SyncSettings syncSettings = GenericXmlFile<SyncSettings>.LoadXml(path);
             syncSettings.XmlFile = path;
