@@ -7,7 +7,8 @@ namespace com.belterel.models.Enums
     {
         File = 0,
         URL = 1,
-        BlobAttachmentLink = 2,
-        ContactPicture = 3
+        /// <summary>a link to a file, stored without content (the same as URL)</summary>
+        BlobAttachmentLink = URL,
+        ContactPicture = 2
     }
 }

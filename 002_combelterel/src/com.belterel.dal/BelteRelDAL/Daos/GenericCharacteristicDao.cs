@@ -51,7 +51,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
 
 		internal virtual DbCommand GetCommandForGetByEntityId(Guid entityDsn)
 		{
-			var command = new SqlCommand($"SELECT * FROM {TableName} WHERE LINK_DSN = @DSN ")
+			var command = new SqlCommand($"SELECT MKM.* FROM {TableName} INNER JOIN MKM ON MKM.DSN = {TableName}.MKM_DSN WHERE {TableName}.LINK_DSN = @DSN ")
 			{
 				Parameters = { { "DSN", SqlDbType.UniqueIdentifier } }
 			};

@@ -162,7 +162,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
 				sqlCommand.Parameters.Add("Bendsn", SqlDbType.UniqueIdentifier).Value = userDSN;
 				sqlCommand.Parameters.Add("Section", SqlDbType.VarChar, 50).Value = section;
 				sqlCommand.Parameters.Add("Key", SqlDbType.VarChar, 50).Value = key;
-				sqlCommand.Parameters.Add("Type", SqlDbType.Bit).Value = (int)type;
+				sqlCommand.Parameters.Add("Type", SqlDbType.Int).Value = (int)type;
 				DataManager.ExecuteNonQuery(sqlCommand);
 
 				if (value.Equals(sDefault))
