@@ -287,6 +287,24 @@ namespace com.belterel.dev.Interop.Impl.FFInjection
       return;
     }
 
+    public void ExecuteCommand(string pCommand)
+    {
+      object[] i = new object[] { pCommand };
+      CallEvent("ExecuteCommand", i);
+    }
+
+    public void ExecuteCommandWithParam(string pCommand, string pParam)
+    {
+      object[] i = new object[] { pCommand, pParam };
+      CallEvent("ExecuteCommandWithParam", i);
+    }
+
+    public string ExecuteCommandWithResult(string pCommand, string pParam)
+    {
+      object[] i = new object[] { pCommand, pParam };
+      return CallEvent("ExecuteCommandWithResult", i);
+    }
+
     public string CallEvent(string eventName, object[] param) {
       try {
         System.Console.WriteLine("EVENT CALLED: " + eventName);

@@ -15,6 +15,7 @@ using com.belterel.dal.Caching;
 using Microsoft.Win32;
 using com.belterel.dev.Interop.Impl;
 using com.belterel.utils.Logging;
+using Enums = com.belterel.models.Enums;
 
 namespace com.belterel
 {
@@ -50,7 +51,7 @@ namespace com.belterel
             {
                 if (String.IsNullOrWhiteSpace(_apiBaseUrl))
                 {
-                    _apiBaseUrl = Dal.Ini.GetPreferenceValue(Enums.IniType.Dsn, "NETAPI.URL.INTERNAL");
+                    _apiBaseUrl = Dal.Ini.GetPreferenceValue(Enums.IniType.Dsn, "NETAPI.URL.INTERNAL", Guid.Empty);
                 }
                 return _apiBaseUrl;
             }

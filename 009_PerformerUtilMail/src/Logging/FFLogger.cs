@@ -21,10 +21,10 @@ namespace com.belterel.utils.Logging
             var logger = new FFLogger(){
                 AppName = name
             };
-            var log = Path.Combine(pfad, "system\\Controls\\" + name + ".log");
-            if (!Directory.Exists(Path.Combine(pfad, "system\\Controls\\")))
+            var log = Path.Combine(pfad, "system", "Controls", name + ".log");
+            if (!Directory.Exists(Path.Combine(pfad, "system", "Controls")))
             {
-                Directory.CreateDirectory(Path.Combine(pfad, "system\\Controls\\"));
+                Directory.CreateDirectory(Path.Combine(pfad, "system", "Controls"));
             }
             logger._path = log;
             CurrentUser = currentUser;

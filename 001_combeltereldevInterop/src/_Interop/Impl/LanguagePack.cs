@@ -1,7 +1,3 @@
-using com.belterel.dal.erp;
-using com.belterel.models.ERP;
-using com.belterel.models.Responses;
-using com.belterel.utils.Helpers;
 using System;
 
 namespace com.belterel.dev.Interop.Impl

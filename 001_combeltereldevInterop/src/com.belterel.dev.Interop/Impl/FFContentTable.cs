@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using FF_Entity = com.belterel.models.Content;
 
 namespace com.belterel.dev.Interop.Impl
 {

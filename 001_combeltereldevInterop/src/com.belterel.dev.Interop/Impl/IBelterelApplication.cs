@@ -3,7 +3,6 @@ using com.belterel.dev.Interop.Impl;
 using com.belterel.dev.Interop.Impl.FFInjection;
 using FF_Entity = com.belterel.models.Base;
 using FF_Activity = com.belterel.models.Activity;
-using FF_Adress = com.belterel.models.Contact;
 using com.belterel.interop;
 
 namespace com.belterel.Interop
@@ -14,7 +13,7 @@ namespace com.belterel.Interop
         event BelteRelWillCloseHandler BelteRelWillClose;
         void RaiseBelteRelWillClose();
 
-        object BelteRelApplication { get; }
+        dynamic BelteRelApplication { get; }
 
         void Refresh();
         FFPane<T> Pane<T>();

@@ -48,9 +48,9 @@ namespace com.belterel.dev.Interop.Impl.FFInjection
 
         void Callback_BeforeTransfer(object rsboersen, object blnIsFtp, object strPath, object strFileName, object varFileFilter);
 
-        void Callback_AfterTransfer(object rsboersen, object strList);
+        void Callback_AfterTransfer(ref object rsboersen, object strList);
     
-        void Callback_AfterTransfer(object rsboersen, object blnIsFtp, object blnTransferOk);
+        void Callback_AfterTransfer(ref object rsboersen, object blnIsFtp, object blnTransferOk);
 
         void EventBeforeStartDoc(object strFilename, object strExt) ;
 

@@ -36,6 +36,17 @@ namespace com.belterel.interop.Models
             }
         }
 
+        public DocumentType DocumentType
+        {
+            get
+            {
+                return (DocumentType)Conversions.ToInteger(NewLateBinding.LateGet(m_oFFSelectionApiListItem, null, "DocumentType", new object[]
+                {
+
+                }, null, null, null));
+            }
+        }
+
         public string FromCity
         {
             get

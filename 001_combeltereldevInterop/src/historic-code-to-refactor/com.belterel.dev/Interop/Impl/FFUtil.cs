@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.Runtime.CompilerServices;
-using com.belterel.dal.Services;
-using com.belterel.models.Attributes;
 using com.belterel.models.Enums;
 
 namespace com.belterel.dev.Interop.Impl
