@@ -866,3 +866,12 @@ CREATE TABLE [iCalAttendee] (
     [isOrganizer] bit NOT NULL DEFAULT 0
 )
 GO
+
+CREATE TABLE [TAPI] (
+    [DSN] uniqueidentifier NOT NULL PRIMARY KEY,
+    [AD_DSN] uniqueidentifier NULL,
+    [NUMMER] nvarchar(100) NULL,
+    [BEMERKUNG] nvarchar(200) NULL,
+    [contactTypeDsn] uniqueidentifier NULL
+)
+GO

@@ -43,16 +43,16 @@ INSERT INTO [AKTIVITÄTENARTEN] ([DSN], [name], [kurz], [aktiv], [kalender], [To
 VALUES ('10000100-0000-0352-0011-00001B3B30F6', 'Termin intern', 'TI', 1, 1, GETDATE(), GETDATE())
 GO
 
-INSERT INTO [AD] ([DSN], [firma], [anrede], [Anredekurz], [name], [email], [Straße], [land_plz], [ort], [Telefon], [Kennung], [NEU_BEN_DSN], [Touch], [Angelegt])
-VALUES ('ad000000-0000-0000-0000-000000000001', 'Bäckerei Korn', 'Herr', 'Herr', 'Karl Korn', 'karl@korn.example', 'Hauptstraße 1', '10115', 'Berlin',
+INSERT INTO [AD] ([DSN], [firma], [anrede], [Anredekurz], [name], [idx_name], [email], [Straße], [land_plz], [ort], [Telefon], [Kennung], [NEU_BEN_DSN], [Touch], [Angelegt])
+VALUES ('ad000000-0000-0000-0000-000000000001', 'Bäckerei Korn', 'Herr', 'Herr', 'Karl Korn', 'Korn', 'karl@korn.example', 'Hauptstraße 1', '10115', 'Berlin',
         '+49(30)' + CHAR(9) + '1234567' + CHAR(9) + CHAR(10), 'AD 1', 'b0000000-0000-0000-0000-00000000000a', GETDATE(), GETDATE())
 GO
-INSERT INTO [AD] ([DSN], [firma], [anrede], [Anredekurz], [name], [email], [Straße], [land_plz], [ort], [Kennung], [NEU_BEN_DSN], [Touch], [Angelegt])
-VALUES ('ad000000-0000-0000-0000-000000000002', '', 'Frau', 'Frau', 'Dr. Lena Lind', 'lena@lind.example', 'Seeweg 5', '20095', 'Hamburg',
+INSERT INTO [AD] ([DSN], [firma], [anrede], [Anredekurz], [name], [idx_name], [email], [Straße], [land_plz], [ort], [Kennung], [NEU_BEN_DSN], [Touch], [Angelegt])
+VALUES ('ad000000-0000-0000-0000-000000000002', '', 'Frau', 'Frau', 'Dr. Lena Lind', 'Lind', 'lena@lind.example', 'Seeweg 5', '20095', 'Hamburg',
         'AD 2', 'b0000000-0000-0000-0000-00000000000a', GETDATE(), GETDATE())
 GO
-INSERT INTO [AD] ([DSN], [firma], [anrede], [Anredekurz], [name], [email], [Straße], [land_plz], [ort], [Kennung], [NEU_BEN_DSN], [Touch], [Angelegt])
-VALUES ('ad000000-0000-0000-0000-000000000003', 'Maler Mohn', 'Herr', 'Herr', 'Max Mohn', 'max@mohn.example', 'Gartenweg 3', '80331', 'München',
+INSERT INTO [AD] ([DSN], [firma], [anrede], [Anredekurz], [name], [idx_name], [email], [Straße], [land_plz], [ort], [Kennung], [NEU_BEN_DSN], [Touch], [Angelegt])
+VALUES ('ad000000-0000-0000-0000-000000000003', 'Maler Mohn', 'Herr', 'Herr', 'Max Mohn', 'Mohn', 'max@mohn.example', 'Gartenweg 3', '80331', 'München',
         'AD 3', 'b0000000-0000-0000-0000-00000000000b', GETDATE(), GETDATE())
 GO
 INSERT INTO [ADMKM] ([DSN], [MKM_DSN], [LINK_DSN]) VALUES ('a1000000-0000-0000-0000-000000000001', 'c0000000-0000-0000-0000-00000000a001', 'ad000000-0000-0000-0000-000000000001')

@@ -6,7 +6,6 @@ using com.belterel.models;
 using com.belterel.models.Base;
 using com.belterel.mobilesync.artifacts.Helper;
 using KellermanSoftware.CompareNetObjects;
-using com.belterel.utils.util;
 using HtmlAgilityPack;
 
 namespace com.belterel.mobilesync.artifacts
@@ -155,7 +154,7 @@ namespace com.belterel.mobilesync.artifacts
         /// </summary>
         public static string EncryptRJ256(string plain)
         {
-            string iv128 = "REPLACE_WITH_BASE64_ENCODED_256_BIT_KEY";
+            string iv128 = "VQnTSspkEdFcq9yBTcL1pyo3Hcqf3M0nMFHHqOIv7Xc=";
             RijndaelManaged rjm = new RijndaelManaged
             {
                 KeySize = 256,
@@ -185,7 +184,7 @@ namespace com.belterel.mobilesync.artifacts
         /// </summary>
         public static string DecryptRJ256(string str)
         {
-            string iv128 = "REPLACE_WITH_BASE64_ENCODED_256_BIT_KEY";
+            string iv128 = "VQnTSspkEdFcq9yBTcL1pyo3Hcqf3M0nMFHHqOIv7Xc=";
             var b = Convert.FromBase64String(str);
             string plaintext = "";
             using (var rjm = new RijndaelManaged())

@@ -9,16 +9,14 @@ using System.Text;
 using com.belterel.dal.BelteRelDAL.Daos;
 using com.belterel.dal.BelteRelDAL.Daos.FFDb;
 using com.belterel.dal.BelteRelDAL.Query;
-using com.belterel.dal.BelteRelDAL.Query.Clauses;
 using com.belterel.mobilesync.artifacts.Enums;
-using com.belterel.mobilesync.artifacts.Exceptions;
 using com.belterel.mobilesync.elnevik.Daos;
 using com.belterel.models;
 using com.belterel.mobilesync.artifacts.Models;
 using com.belterel.mobilesync.elnevik.Daos.Base;
 using NLog;
 using com.belterel.mobilesync.artifacts;
-using com.belterel.mobilesync.elnevik.Po.Base;
+using com.belterel.mobilesync.artifacts.Models.Base;
 
 namespace com.belterel.mobilesync.elnevik
 {
@@ -137,7 +135,7 @@ namespace com.belterel.mobilesync.elnevik
 
         result.Where(model => addresses.Any(ad => ad.DSN == model.LeftItemId) == false).ForEach(model =>
         {
-          model.SyncType = SyncType.DeleteIos;
+          model.SyncType = SyncType.DeleteRight;
         });
 
         var linkedContacts = GetLinkedContacts(result, syncUser, startTime, endTime);
@@ -167,7 +165,7 @@ namespace com.belterel.mobilesync.elnevik
         {
           syncModels.Add(itemToDelete);
         }
-        itemToDelete.SyncType = SyncType.DeleteIos;
+        itemToDelete.SyncType = SyncType.DeleteRight;
       });
     }
 
@@ -488,7 +486,7 @@ namespace com.belterel.mobilesync.elnevik
     {
       if (model.MainTableDSN == Guid.Empty || model.MkmLinkDSN == Guid.Empty || model.LeftEntity.Value is Activity activity && (activity.ActivityDateOfDeletion != DateTime.MinValue || activityTypes.Any(s => activity.ActivityTypeDSN == s.DSN && !s.IsVisibleInCalendar)))
       {
-        model.SyncType = SyncType.DeleteIos;
+        model.SyncType = SyncType.DeleteRight;
       }
       return true;
     }
@@ -499,7 +497,7 @@ namespace com.belterel.mobilesync.elnevik
       {
         if (model.MainTableDSN == Guid.Empty || model.MkmLinkDSN == Guid.Empty)
         {
-          model.SyncType = SyncType.DeleteIos;
+          model.SyncType = SyncType.DeleteRight;
         }
       }
 

@@ -654,16 +654,16 @@ namespace com.belterel.mobilesync
 
         private bool IsSyncEntrySkippable(SyncMode syncMode, SyncType modelSyncType)
         {
-            if (modelSyncType == SyncType.Idle) return true;
+            if (modelSyncType == SyncType.Skip) return true;
             switch (syncMode)
             {
-                case SyncMode.LeftToRightOnly:
+                case SyncMode.ImportLeft:
                     if (modelSyncType == SyncType.AddLeft
                         || modelSyncType == SyncType.UpdateLeft
                         || modelSyncType == SyncType.DeleteLeft)
                         return true;
                     break;
-                case SyncMode.RightToLeftOnly:
+                case SyncMode.ImportRight:
                     if (modelSyncType == SyncType.AddRight
                         || modelSyncType == SyncType.UpdateRight
                         || modelSyncType == SyncType.DeleteRight)
@@ -768,7 +768,7 @@ namespace com.belterel.mobilesync
 
                         if (leftModel.LeftEntity.Value == null)
                         {
-                            leftModel.SyncType = SyncType.Idle;
+                            leftModel.SyncType = SyncType.Skip;
                             continue;
                         }
 
@@ -778,7 +778,7 @@ namespace com.belterel.mobilesync
 
                         if (rightModel == null)
                         {
-                            leftModel.SyncType = SyncType.Idle;
+                            leftModel.SyncType = SyncType.Skip;
                             if (leftModel.LeftEntity.Value is MainBaseModel ad &&
                                 ad.Modified > syncUser.LastChange.Value.ToLocalTime())
                             {
@@ -836,7 +836,7 @@ namespace com.belterel.mobilesync
                     Logger.Error(e);
                 }
             }
-            return leftList.Where(p => p.LastChange >= from).Where(s => s.SyncType != SyncType.Idle).ToList();
+            return leftList.Where(p => p.LastChange >= from).Where(s => s.SyncType != SyncType.Skip).ToList();
         }
 
         private DavElement GetRightElement(SyncUser syncUser, DateTime ffModelLastModified, BaseSyncModel leftModel)
@@ -862,12 +862,12 @@ namespace com.belterel.mobilesync
                 leftModel.SyncType = SyncType.UpdateLeft;
                 if (leftModel.LastChange == rightModel.LastChange)
                 {
-                    if (syncMode == SyncMode.PreferLeft)
+                    if (syncMode == SyncMode.MasterLeft)
                     {
                         leftModel.SyncType = SyncType.UpdateRight;
                         rightModel.LastChange = leftModel.LastChange;
                     }
-                    else if (syncMode == SyncMode.PreferRight)
+                    else if (syncMode == SyncMode.MasterRight)
                     {
                         leftModel.SyncType = SyncType.UpdateLeft;
                     }

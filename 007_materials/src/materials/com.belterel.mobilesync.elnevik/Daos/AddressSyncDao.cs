@@ -31,7 +31,7 @@ namespace com.belterel.mobilesync.elnevik.Daos
 				if (string.IsNullOrEmpty(this.internalLinkedContactsToDeleteQuery))
 				{
 					AppointmentSyncDao appointmentSyncDao = base.OnRequestDao<AppointmentSyncDao>(this);
-					this.internalLinkedContactsToDeleteQuery = string.Format("\r\n                SELECT {0}.*, AD.DSN, {1}.DSN \r\n                FROM {2} \r\n                LEFT JOIN {3} ON ({4}.AD1 = {5}.LeftItemID OR  {6}.AD2 = {7}.LeftItemID) AND {8}.RightUserId = @baikalAccount \r\n                LEFT JOIN AD ON AD.DSN = {9}.LeftItemId \r\n                WHERE ({10}.IsLinkedContact = 1 AND {11}.RightUserId = @baikalAccount AND ( AD.DSN is NULL OR {12}.LeftItemId is NULL)) {{0}}", new object[] { base.TableName, appointmentSyncDao.TableName, base.TableName, appointmentSyncDao.TableName, appointmentSyncDao.TableName, base.TableName, appointmentSyncDao.TableName, base.TableName, appointmentSyncDao.TableName, base.TableName, base.TableName, base.TableName, appointmentSyncDao.TableName });
+					this.internalLinkedContactsToDeleteQuery = string.Format("\r\n                SELECT {0}.*, AD.DSN, {1}.DSN \r\n                FROM {2} \r\n                LEFT JOIN {3} ON ({4}.AD1 = {5}.LeftItemID OR  {6}.AD2 = {7}.LeftItemID) AND {8}.RightUserId = @baikalAccount \r\n                LEFT JOIN AD ON AD.DSN = {9}.LeftItemId \r\n                WHERE ({10}.IsLinkedContact = 1 AND {11}.RightUserId = @baikalAccount AND ( AD.DSN is NULL OR {12}.LeftItemId is NULL)) {{0}}", new object[] { this.TableName, appointmentSyncDao.TableName, this.TableName, appointmentSyncDao.TableName, appointmentSyncDao.TableName, this.TableName, appointmentSyncDao.TableName, this.TableName, appointmentSyncDao.TableName, this.TableName, this.TableName, this.TableName, appointmentSyncDao.TableName });
 				}
 				return this.internalLinkedContactsToDeleteQuery;
 			}
@@ -51,7 +51,7 @@ namespace com.belterel.mobilesync.elnevik.Daos
 
 		public override List<AddressSyncModel> GetEntries(List<AddressSyncModel> leftItemList, List<AddressSyncModel> rightItemList, SyncUser syncUser, string mkmList, string aclPart, string extended = "")
 		{
-			string str = string.Format("AND {0}.IsLinkedContact = 0", base.TableName);
+			string str = string.Format("AND {0}.IsLinkedContact = 0", this.TableName);
 			return base.GetEntries(leftItemList, rightItemList, syncUser, mkmList, aclPart, str);
 		}
 
