@@ -28,7 +28,7 @@ namespace com.belterel.mobilesync.Converter
 		/// </summary>
 		/// <param name="source">The source.</param>
 		/// <returns></returns>
-		internal static string ReplaceToFF(string source)
+		internal static string ReplaceToFF(this string source)
 		{
 			if (String.IsNullOrWhiteSpace(source))
 				return source;

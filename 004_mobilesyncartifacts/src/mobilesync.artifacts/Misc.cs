@@ -10,13 +10,13 @@ using HtmlAgilityPack;
 
 namespace com.belterel.mobilesync.artifacts
 {
-    public class Misc
+    public static class Misc
     {
         /// <summary>
         /// checks whether text is html or not
         /// </summary>
         /// html text
-        public static bool IsHtml(string text)
+        public static bool IsHtml(this string text)
         {
             if ( text.ToLower().IndexOf("<!doctype") != -1 ||
                  text.ToLower().IndexOf("<html") != -1 )
@@ -30,7 +30,7 @@ namespace com.belterel.mobilesync.artifacts
         /// converts html text to plain text
         /// </summary>
         /// html text
-        public static string GetPlainTextMessage(string text)
+        public static string GetPlainTextMessage(this string text)
         {
             return HtmlToText.ConvertHtml(text);
         }
@@ -85,7 +85,7 @@ namespace com.belterel.mobilesync.artifacts
         }
 
         /// value which should be return you return string.empty if the paramter is null, else you receive value without line breaks
-        public static string GetStringValue(string value)
+        public static string GetStringValue(this string value)
         {
             if (string.IsNullOrEmpty(value))
                 return string.Empty;

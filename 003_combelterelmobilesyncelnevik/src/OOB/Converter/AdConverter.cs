@@ -9,7 +9,6 @@ using System.Linq;
 using System.Diagnostics.Contracts;
 using com.belterel.models.Helper;
 using com.belterel.mobilesync.artifacts.Models.Base;
-using com.belterel.mobilesync.elnevik.Daos.Ad;
 using System.Drawing;
 using com.belterel.mobilesync.elnevik;
 using NLog;
@@ -228,7 +227,7 @@ namespace com.belterel.mobilesync.Converter
             if (adr.Note == null) adr.Note = "";
 
 
-            var tmpNote = new vCardNote(adr.Note.Replace("\r\n", "\n").TrimEnd("\n")) { };
+            var tmpNote = new vCardNote(adr.Note.Replace("\r\n", "\n").TrimEnd('\n')) { };
             myclone.Notes.Add(tmpNote);
 
             //Address info

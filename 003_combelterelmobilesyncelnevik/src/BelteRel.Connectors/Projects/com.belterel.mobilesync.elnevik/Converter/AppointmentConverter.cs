@@ -10,7 +10,6 @@ using com.belterel.mobilesync.elnevik;
 using com.belterel.mobilesync.elnevik.Daos.Base;
 using com.belterel.models;
 using com.belterel.models.Base;
-using com.belterel.models.Common;
 using com.belterel.models.Enums;
 using com.belterel.utils;
 using Ical.Net;
