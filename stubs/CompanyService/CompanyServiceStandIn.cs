@@ -7,6 +7,7 @@
 //   POST api/company/{id}/updateSyncVersion/{v}                         -> 200, 404 unknown company
 //   POST api/user/{id}/updateSyncToken?addressSyncToken=N&calendarSyncToken=N (one or both) -> 200, 400, 404
 //   POST api/user/{id}/updateSyncStamp?syncStamp=yyyy-MM-dd HH:mm:ss (UTC; ISO 8601 too)   -> 200, 400, 404
+// A POST needs Content-Length or chunked (curl: -d ""), else 411 and no change.
 // All but login need "Authorization: Bearer {token}" of a login of this process that has not expired, else 401.
 // Other paths 404, other verbs 405. A Job is {Server, DbUser, DbPassword, Database, SyncVersion, Users:[{Id,
 // CompanyId, Username, Email, BaikalAccount, Password, IsActive, LastChange, UserRole, AddressSyncToken,
@@ -72,12 +73,6 @@ namespace CompanyService
             lock (gate) return File.ReadAllText(DataFilePath);
         }
 
-        /// <summary>The data file as it is now, parsed.</summary>
-        public DataFile Data()
-        {
-            lock (gate) return DataFile.Load(DataFilePath);
-        }
-
         public void Dispose()
         {
             try { listener.Stop(); listener.Close(); } catch (ObjectDisposedException) { }
@@ -98,8 +93,7 @@ namespace CompanyService
         private void Handle(HttpListenerContext context)
         {
             var request = context.Request;
-            int status;
-            string body;
+            int status; string body;
             try { (status, body) = Route(request); }
             catch (Exception e) { (status, body) = Error(500, e.Message); }
             try
@@ -122,40 +116,33 @@ namespace CompanyService
             var s = request.Url.AbsolutePath.Trim('/').Split('/').Select(Uri.UnescapeDataString).ToArray();
             bool Is(params string[] p) => s.Length == p.Length && p.Select((x, i) => x == null
                 || string.Equals(x, s[i], StringComparison.OrdinalIgnoreCase)).All(b => b);
-            string verb = request.HttpMethod;
             var query = ParseQuery(request.Url.Query);
-
-            Func<(int, string)> action;
-            if (Is("authentication", "login")) action = verb == "POST" ? (Func<(int, string)>)(() => Login(request)) : null;
-            else if (Is("api", "sync", "byCompany", null))
-                action = verb == "GET" ? (Func<(int, string)>)(() => Jobs(c => c.Id.ToString(CultureInfo.InvariantCulture) == s[3])) : null;
-            else if (Is("api", "sync", "byServiceGroup", null))
-                action = verb == "GET" ? (Func<(int, string)>)(() => Jobs(c => (c.ServiceGroup ?? "") == s[3])) : null;
-            else if (Is("api", "company", null, "updateSyncVersion", null))
-                action = verb == "POST" ? (Func<(int, string)>)(() => UpdateSyncVersion(s[2], s[4])) : null;
-            else if (Is("api", "user", null, "updateSyncToken"))
-                action = verb == "POST" ? (Func<(int, string)>)(() => UpdateSyncToken(s[2], query)) : null;
-            else if (Is("api", "user", null, "updateSyncStamp"))
-                action = verb == "POST" ? (Func<(int, string)>)(() => UpdateSyncStamp(s[2], query)) : null;
-            else return Error(404, "no such endpoint: " + request.Url.AbsolutePath);
-
-            if (action == null) return Error(405, verb + " is not allowed on " + request.Url.AbsolutePath);
+            (string verb, Func<(int, string)> run) R(string v, Func<(int, string)> f) => (v, f);
+            var route = Is("authentication", "login") ? R("POST", () => Login(request))
+                : Is("api", "sync", "byCompany", null) ? R("GET", () => Jobs(c => c.Id.ToString(CultureInfo.InvariantCulture) == s[3]))
+                : Is("api", "sync", "byServiceGroup", null) ? R("GET", () => Jobs(c => (c.ServiceGroup ?? "") == s[3]))
+                : Is("api", "company", null, "updateSyncVersion", null) ? R("POST", () => UpdateSyncVersion(s[2], s[4]))
+                : Is("api", "user", null, "updateSyncToken") ? R("POST", () => UpdateSyncToken(s[2], query))
+                : Is("api", "user", null, "updateSyncStamp") ? R("POST", () => UpdateSyncStamp(s[2], query))
+                : R(null, null);
+            if (route.run == null) return Error(404, "no such endpoint: " + request.Url.AbsolutePath);
+            if (route.verb != request.HttpMethod) return Error(405, request.HttpMethod + " is not allowed on " + request.Url.AbsolutePath);
+            // Mono's HttpListener has already answered 411 to such a POST but still hands it on: change nothing
+            if (route.verb == "POST" && request.Headers["Content-Length"] == null && request.Headers["Transfer-Encoding"] == null)
+                return Error(411, "Content-Length required");
             if (!Is("authentication", "login") && !Authorised(request)) return Error(401, "missing or invalid bearer token");
-            return action();
+            return route.run();
         }
 
         private (int, string) Login(HttpListenerRequest request)
         {
-            string text;
-            using (var reader = new StreamReader(request.InputStream, Encoding.UTF8)) text = reader.ReadToEnd();
             JObject body;
-            try { body = JObject.Parse(text); }
+            try { using (var reader = new StreamReader(request.InputStream, Encoding.UTF8)) body = JObject.Parse(reader.ReadToEnd()); }
             catch (JsonException) { return Error(400, "the body must be a JSON object {Username, Password}"); }
             string user = (string)body.GetValue("Username", StringComparison.OrdinalIgnoreCase);
             string password = (string)body.GetValue("Password", StringComparison.OrdinalIgnoreCase);
-            bool known;
-            lock (gate) known = DataFile.Load(DataFilePath).ApiUsers.Any(u => u.Username == user && u.Password == password && user != null);
-            if (!known) return Error(401, "wrong username or password");
+            lock (gate)
+                if (user == null || !DataFile.Load(DataFilePath).ApiUsers.Any(u => u.Username == user && u.Password == password)) return Error(401, "wrong username or password");
 
             string token = Guid.NewGuid().ToString("N") + Guid.NewGuid().ToString("N");
             var expires = DateTime.UtcNow.Add(TokenLifetime);
@@ -195,27 +182,23 @@ namespace CompanyService
 
         private (int, string) UpdateSyncToken(string userId, Dictionary<string, string> query)
         {
-            int? address = null, calendar = null;
-            foreach (var kv in query)
-            {
-                if (!int.TryParse(kv.Value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int n))
-                    return Error(400, $"{kv.Key} must be an integer, not '{kv.Value}'");
-                if (kv.Key.Equals("addressSyncToken", StringComparison.OrdinalIgnoreCase)) address = n;
-                else if (kv.Key.Equals("calendarSyncToken", StringComparison.OrdinalIgnoreCase)) calendar = n;
-            }
-            if (address == null && calendar == null) return Error(400, "give addressSyncToken and/or calendarSyncToken");
+            var given = new Dictionary<string, int>();
+            foreach (var name in new[] { "addressSyncToken", "calendarSyncToken" })
+                if (query.TryGetValue(name, out var text))
+                    if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out int n)) given[name] = n;
+                    else return Error(400, $"{name} must be an integer, not '{text}'");
+            if (given.Count == 0) return Error(400, "give addressSyncToken and/or calendarSyncToken");
             return Change(data => FindUser(data, userId), user =>
             {
-                if (address != null) user.AddressSyncToken = address.Value;
-                if (calendar != null) user.CalendarSyncToken = calendar.Value;
+                if (given.TryGetValue("addressSyncToken", out int a)) user.AddressSyncToken = a;
+                if (given.TryGetValue("calendarSyncToken", out int c)) user.CalendarSyncToken = c;
             }, "user " + userId);
         }
 
         private (int, string) UpdateSyncStamp(string userId, Dictionary<string, string> query)
         {
-            var key = query.Keys.FirstOrDefault(k => k.Equals("syncStamp", StringComparison.OrdinalIgnoreCase));
             var formats = new[] { "yyyy-MM-dd HH:mm:ss", "yyyy-MM-dd'T'HH:mm:ss", "yyyy-MM-dd'T'HH:mm:ss.FFFFFFFK", "yyyy-MM-dd'T'HH:mm:ssK" };
-            if (key == null || !DateTime.TryParseExact(query[key], formats, CultureInfo.InvariantCulture,
+            if (!query.TryGetValue("syncStamp", out var text) || !DateTime.TryParseExact(text, formats, CultureInfo.InvariantCulture,
                     DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var stamp))
                 return Error(400, "give syncStamp=yyyy-MM-dd HH:mm:ss (UTC)");
             return Change(data => FindUser(data, userId), user => user.LastChange = stamp, "user " + userId);

@@ -1,25 +1,23 @@
 // Stand-in for the company sync back end (the maker's sign-in and sync job service), NOT the real service.
-// This file: the data file, one JSON document that holds everything the service knows:
-//
-// {
-//   "ApiUsers": [ { "Username": "syncapi", "Password": "api-secret" } ],       <- plain text: the client sends
-//   "Companies": [                                                               its API password decrypted
-//     { "Id": 1, "ServiceGroup": "0", "SyncVersion": null,                     <- SyncVersion: written back
-//       "Jobs": [                                                                 (updateSyncVersion)
-//         { "Server": "127.0.0.1,14333", "DbUser": "sa",
-//           "DbPassword": "<Misc.EncryptRJ256 of the db password>",            <- the client decrypts it
-//           "Database": "BELTEREL",
-//           "Users": [
-//             { "Id": 1, "Username": "anna", "Email": "anna@example.org", "BaikalAccount": "anna",
-//               "Password": "<Misc.EncryptRJ256 of the Baikal password>",      <- the client decrypts it
-//               "IsActive": true, "UserRole": 1,                               <- ERole: 1 User, 2 CompanyAdmin,
-//               "LastChange": null,                                            <- sync stamp, UTC ("...Z"),
-//               "AddressSyncToken": 0, "CalendarSyncToken": 0 } ] } ] } ]         written back (updateSyncStamp)
-// }                                                                            <- tokens: written back (updateSyncToken)
-//
-// User ids are unique over the whole file. A user's CompanyId is not stored: the answer takes it from its company,
-// and a job's SyncVersion is its company's. Unknown members are kept as they are when the file is written back.
-// The file is read afresh for every request (so hand edits count at once) and written back indented.
+// This file: the data file, one JSON document (names are case-insensitive on reading):
+//   {
+//     "ApiUsers":  [ { "Username": "syncapi", "Password": "api-secret" } ],
+//     "Companies": [ { "Id": 1, "ServiceGroup": "0", "SyncVersion": null,
+//                      "Jobs": [ { "Server": "127.0.0.1,14333", "DbUser": "sa", "DbPassword": "<encrypted>",
+//                                  "Database": "BELTEREL",
+//                                  "Users": [ { "Id": 1, "Username": "anna", "Email": "anna@example.org",
+//                                               "BaikalAccount": "anna", "Password": "<encrypted>", "IsActive": true,
+//                                               "LastChange": null, "UserRole": 1,
+//                                               "AddressSyncToken": 0, "CalendarSyncToken": 0 } ] } ] } ]
+//   }
+// - ApiUsers: who may log in (authentication/login); the password is plain text, as the client sends it.
+// - DbPassword and the users' Password are Misc.EncryptRJ256 (004) of the plain text: the client decrypts both.
+// - UserRole is ERole: 1 User, 2 CompanyAdmin, 3 Service, 4 SuperAdmin. User ids are unique over the whole file.
+// - A user's CompanyId is not stored: the answer takes it from its company; a job's SyncVersion is its company's.
+// - Written back: SyncVersion (updateSyncVersion), AddressSyncToken/CalendarSyncToken (updateSyncToken) and
+//   LastChange, the sync stamp, in UTC as "yyyy-MM-ddTHH:mm:ssZ" (updateSyncStamp).
+// The file is read afresh for every request (hand edits count at once) and written back indented through a
+// temporary file; members it does not know are kept.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,32 +32,21 @@ namespace CompanyService
         public List<Company> Companies { get; set; } = new List<Company>();
         [JsonExtensionData] public IDictionary<string, JToken> Extra { get; set; }
 
-        private static readonly JsonSerializerSettings Settings = new JsonSerializerSettings
-        {
-            Formatting = Formatting.Indented,
-            DateTimeZoneHandling = DateTimeZoneHandling.Utc,
-            NullValueHandling = NullValueHandling.Include,
-        };
+        private static readonly JsonSerializerSettings Settings =
+            new JsonSerializerSettings { Formatting = Formatting.Indented, DateTimeZoneHandling = DateTimeZoneHandling.Utc };
 
         public static DataFile Load(string path)
         {
             try
             {
                 var data = JsonConvert.DeserializeObject<DataFile>(File.ReadAllText(path), Settings)
-                           ?? throw new InvalidDataException("empty");
+                           ?? throw new InvalidDataException("empty data file " + path);
                 data.ApiUsers = data.ApiUsers ?? new List<ApiUser>();
                 data.Companies = data.Companies ?? new List<Company>();
-                foreach (var c in data.Companies)
-                {
-                    c.Jobs = c.Jobs ?? new List<JobEntry>();
-                    foreach (var j in c.Jobs) j.Users = j.Users ?? new List<UserEntry>();
-                }
+                foreach (var c in data.Companies) foreach (var j in c.Jobs = c.Jobs ?? new List<JobEntry>()) j.Users = j.Users ?? new List<UserEntry>();
                 return data;
             }
-            catch (JsonException e)
-            {
-                throw new InvalidDataException("bad data file " + path + ": " + e.Message, e);
-            }
+            catch (JsonException e) { throw new InvalidDataException("bad data file " + path + ": " + e.Message, e); }
         }
 
         /// <summary>Writes the file through a temporary file, so a reader never sees half of it.</summary>
@@ -67,8 +54,8 @@ namespace CompanyService
         {
             string temp = path + ".tmp";
             File.WriteAllText(temp, JsonConvert.SerializeObject(this, Settings) + Environment.NewLine);
-            if (File.Exists(path)) File.Delete(path);
-            File.Move(temp, path);
+            if (File.Exists(path)) File.Replace(temp, path, null); // a rename: the file is never missing
+            else File.Move(temp, path);
         }
 
         public static string ToJson(object value) => JsonConvert.SerializeObject(value, Settings);

@@ -6,7 +6,6 @@
 // runs until killed.
 using System;
 using System.Globalization;
-using System.IO;
 using System.Threading;
 
 namespace CompanyService
@@ -35,7 +34,7 @@ namespace CompanyService
                 if (data == null) throw new ArgumentException("--data FILE is required");
                 server = CompanyServiceStandIn.Start(port, data);
             }
-            catch (Exception e) when (e is ArgumentException || e is FormatException || e is IOException)
+            catch (Exception e) // bad arguments, a missing or broken data file, a port in use
             {
                 Console.Error.WriteLine(e.Message);
                 Console.Error.WriteLine("usage: CompanyService.exe --port N --data FILE [--verbose]");

@@ -111,6 +111,8 @@ namespace nUpdate.Updating
             Directory.CreateDirectory(DownloadDirectory);
             progress?.Report(new UpdateDownloadProgressChangedEventArgs(0f));
 
+            // Weighted by bytes when the configuration gives every size, else package by package.
+            long total = _packages.All(p => p.Size > 0) ? _packages.Sum(p => p.Size) : 0, received = 0;
             var buffer = new byte[81920];
             for (int i = 0; i < _packages.Count; i++)
             {
@@ -128,8 +130,10 @@ namespace nUpdate.Updating
                     {
                         await target.WriteAsync(buffer, 0, read).ConfigureAwait(false);
                         done += read;
+                        received += read;
                         double part = length > 0 ? Math.Min(1.0, (double)done / length) : 0.0;
-                        progress?.Report(new UpdateDownloadProgressChangedEventArgs((float)((i + part) * 100.0 / _packages.Count)));
+                        double percent = total > 0 ? Math.Min(100.0, received * 100.0 / total) : (i + part) * 100.0 / _packages.Count;
+                        progress?.Report(new UpdateDownloadProgressChangedEventArgs((float)percent));
                     }
                 }
                 package.LocalPath = path;

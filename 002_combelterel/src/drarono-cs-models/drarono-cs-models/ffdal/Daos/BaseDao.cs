@@ -182,12 +182,12 @@ namespace com.belterel.dal.BelteRelDAL.Daos
         {
             foreach (var propEntry in AttributeHelper.GetPropertyAttributes<T>(VersionDao))
             {
-                if (!propEntry.Key.CanWrite || !row.Table.Columns.Contains(propEntry.Value.ColumnName))
+                if (!row.Table.Columns.Contains(propEntry.Value.ColumnName))
                     continue;
 
                 var propValue = GetValueFromRow(row, propEntry);
                 ApplyConverterToModel(dataObject, row, propEntry.Key, propEntry.Value, ConverterWay.DBToModel, ref propValue, out bool continueLoop);
-                if (continueLoop)
+                if (continueLoop || !propEntry.Key.CanWrite)
                     continue;
 
                 if (propEntry.Value.ShouldStoreInBag && dataObject is BaseModel bagModel)

@@ -108,7 +108,7 @@ namespace com.belterel.mobilesync.elnevik.Daos.Base
 
 		public ModelType GetByRightItemId(string rightItemId)
 		{
-			SqlCommand sqlCommand = new SqlCommand(string.Format("SELECT * FROM {0} WHERE RightItemID = @RightItemId", this.TableName));
+			SqlCommand sqlCommand = new SqlCommand(string.Format("SELECT *, NULL AS mainTableDSN, NULL AS mkmLinkDSN FROM {0} WHERE RightItemID = @RightItemId", this.TableName));
 			sqlCommand.Parameters.Add("@RightItemId", SqlDbType.VarChar).Value = rightItemId;
 			return this.GetByCommand(sqlCommand).FirstOrDefault<ModelType>();
 		}
