@@ -12,13 +12,13 @@ VALUES ('5d000000-0000-0000-0000-000000000001', 'DEU', 'AD', 'AKT',
 GO
 
 INSERT INTO [MKM] ([DSN], [merkmal], [KURZ], [AKTIV], [GRUPPE], [Benutzer], [AD], [AKT], [TOUCH], [ANGELEGT])
-VALUES ('c0000000-0000-0000-0000-00000000a001', 'Mobil Anna', 'MA', 1, 'Mobil', 'anna', 1, 0, GETDATE(), GETDATE())
+VALUES ('c0000000-0000-0000-0000-00000000a001', 'Mobil Anna', 'MA', 1, 'Mobil', NULL, 1, 0, GETDATE(), GETDATE())
 GO
 INSERT INTO [MKM] ([DSN], [merkmal], [KURZ], [AKTIV], [GRUPPE], [Benutzer], [AD], [AKT], [TOUCH], [ANGELEGT])
 VALUES ('c0000000-0000-0000-0000-00000000a002', 'Termine Anna', 'TA', 1, 'Mobil', 'anna', 0, 1, GETDATE(), GETDATE())
 GO
 INSERT INTO [MKM] ([DSN], [merkmal], [KURZ], [AKTIV], [GRUPPE], [Benutzer], [AD], [AKT], [TOUCH], [ANGELEGT])
-VALUES ('c0000000-0000-0000-0000-00000000b001', 'Mobil Ben', 'MB', 1, 'Mobil', 'ben', 1, 0, GETDATE(), GETDATE())
+VALUES ('c0000000-0000-0000-0000-00000000b001', 'Mobil Ben', 'MB', 1, 'Mobil', NULL, 1, 0, GETDATE(), GETDATE())
 GO
 INSERT INTO [MKM] ([DSN], [merkmal], [KURZ], [AKTIV], [GRUPPE], [Benutzer], [AD], [AKT], [TOUCH], [ANGELEGT])
 VALUES ('c0000000-0000-0000-0000-00000000b002', 'Termine Ben', 'TB', 1, 'Mobil', 'ben', 0, 1, GETDATE(), GETDATE())

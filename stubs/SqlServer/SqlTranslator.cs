@@ -256,8 +256,11 @@ namespace SqlServer
             }
         }
 
+        static readonly HashSet<string> NumberFunctions = new HashSet<string> { "LEN", "DATALENGTH", "CHARINDEX", "COUNT", "ABS", "ROUND", "YEAR", "MONTH", "DAY" };
+
         static bool IsTextGroup(List<Tok> t, int from, int to, Func<string, bool> textParam)
         {
+            if (from >= 0 && from < t.Count && t[from].K == TokKind.Word && NumberFunctions.Contains(t[from].U)) return false;
             for (int i = Math.Max(from, 0); i <= to && i < t.Count; i++)
                 if (t[i].K == TokKind.Str || t[i].K == TokKind.Param && textParam(t[i].T) || TextTypes.Contains(t[i].Name.ToLowerInvariant()) || t[i].Is("TEXT"))
                     return true;
@@ -272,7 +275,7 @@ namespace SqlServer
             for (int i = end, depth = 0; i >= 0; i--)
             {
                 if (o[i].Is(")")) depth++;
-                else if (o[i].Is("(") && --depth == 0) return IsTextGroup(o, i, end, textParam);
+                else if (o[i].Is("(") && --depth == 0) return IsTextGroup(o, i > 0 && o[i - 1].K == TokKind.Word ? i - 1 : i, end, textParam);
             }
             return false;
         }
@@ -280,7 +283,7 @@ namespace SqlServer
         static bool TextAfter(List<Tok> t, int i, Func<string, bool> textParam)
         {
             if (i >= t.Count) return false;
-            if (i + 1 < t.Count && t[i].K == TokKind.Word && t[i + 1].Is("(")) return IsTextGroup(t, i + 1, Match(t, i + 1), textParam);
+            if (i + 1 < t.Count && t[i].K == TokKind.Word && t[i + 1].Is("(")) return IsTextGroup(t, i, Match(t, i + 1), textParam);
             return IsTextGroup(t, i, i, textParam);
         }
 
@@ -405,6 +408,9 @@ namespace SqlServer
                     o.Add(k); o.Add(new Tok(TokKind.Word, at(1).Name.ToUpperInvariant().Contains("_CS") || at(1).Name.ToUpperInvariant().EndsWith("_BIN") ? "BINARY" : "NOCASE"));
                     i++; continue;
                 }
+                // SQLite folds the case of ASCII letters in names only: fold the others (Ä/ä) as SQL Server's collation does
+                if ((k.K == TokKind.Word || k.K == TokKind.Ident) && k.T.Any(c => c > 127))
+                    k = new Tok(k.K, new string(k.T.Select(c => c > 127 ? char.ToUpperInvariant(c) : c).ToArray()), k.Sp);
                 o.Add(k);
             }
             return o;

@@ -16,13 +16,17 @@ namespace MobileSyncService.Tests.DataAccess
         private readonly string _folder;
         private readonly SqlServerStandIn _server;
 
-        public CrmDatabase()
+        public CrmDatabase() : this(Path.Combine("DataAccess", "TestData.sql"))
+        {
+        }
+
+        public CrmDatabase(string dataScript)
         {
             _folder = Path.Combine(Path.GetTempPath(), "crm-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(_folder);
             var bin = AppDomain.CurrentDomain.BaseDirectory;
             _server = SqlServerStandIn.Start(0, Path.Combine(_folder, Database + ".db"),
-                                             Path.Combine(bin, "sql", "CrmSchema.sql"), Path.Combine(bin, "DataAccess", "TestData.sql"));
+                                             Path.Combine(bin, "sql", "CrmSchema.sql"), Path.Combine(bin, dataScript));
         }
 
         public string Server => $"127.0.0.1,{_server.Port}";
