@@ -20,7 +20,7 @@ namespace MobileSyncService.Tests.DataAccess
         {
         }
 
-        public CrmDatabase(string dataScript)
+        internal CrmDatabase(string dataScript)
         {
             _folder = Path.Combine(Path.GetTempPath(), "crm-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(_folder);
