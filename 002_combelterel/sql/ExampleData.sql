@@ -1,10 +1,11 @@
--- Example data of the README: two users (anna, ben) with their sync characteristics, a few addresses and
+-- Example data of the README: two users (anna, ben) with their sync characteristics, the administrator ffadmin that
+-- the service logs in with when it runs on a BELTEREL path (company number 1), a few addresses and
 -- appointments that carry them. Contacts sync by the user's PALMPILOT_MKM1 characteristic, appointments by VOR_MKM1.
 
 INSERT INTO [Version] ([Version]) VALUES (400)
 GO
-INSERT INTO [STD] ([DSN], [LAND], [KENNUNG_AD], [KENNUNG_AKT], [ANREDE], [TITEL], [FIRMA_NAME], [TOUCH])
-VALUES ('5d000000-0000-0000-0000-000000000001', 'DEU', 'AD', 'AKT',
+INSERT INTO [STD] ([DSN], [FIRMEN_NR], [LAND], [KENNUNG_AD], [KENNUNG_AKT], [ANREDE], [TITEL], [FIRMA_NAME], [TOUCH])
+VALUES ('5d000000-0000-0000-0000-000000000001', 1, 'DEU', 'AD', 'AKT',
         'Herr' + CHAR(9) + 'Herr' + CHAR(9) + 'Sehr geehrter Herr {TITEL}{NACHNAME},' + CHAR(10) +
         'Frau' + CHAR(9) + 'Frau' + CHAR(9) + 'Sehr geehrte Frau {TITEL}{NACHNAME},' + CHAR(10) +
         'Firma' + CHAR(9) + 'Firma' + CHAR(9) + 'Sehr geehrte Damen und Herren',
@@ -31,6 +32,9 @@ GO
 INSERT INTO [BEN] ([DSN], [name], [login_name], [aktiv], [Email], [PALMPILOT_MKM1], [VOR_MKM1], [TERMINART_DSN], [Touch], [Angelegt])
 VALUES ('b0000000-0000-0000-0000-00000000000b', 'Ben Berg', 'ben', 1, 'ben@example.org',
         'c0000000-0000-0000-0000-00000000b001', 'c0000000-0000-0000-0000-00000000b002', '10000100-0000-0362-0011-00001B3B30F6', GETDATE(), GETDATE())
+GO
+INSERT INTO [BEN] ([DSN], [name], [login_name], [aktiv], [chef], [Touch], [Angelegt])
+VALUES ('b0000000-0000-0000-0000-0000000000ff', 'Administrator', 'ffadmin', 1, 1, GETDATE(), GETDATE())
 GO
 INSERT INTO [Gruppen] ([DSN], [GruppenName], [Mitglieder], [Touch], [Angelegt])
 VALUES ('90000000-0000-0000-0000-000000000001', 'Vertrieb', '{B0000000-0000-0000-0000-00000000000A},{B0000000-0000-0000-0000-00000000000B}', GETDATE(), GETDATE())

@@ -23,18 +23,30 @@ namespace MobileSyncService.Tests.Sync
         public JobWorker Worker { get; } = new JobWorker("1.0.0.0");
         public SyncSettings Settings { get; }
 
-        public SyncEnvironment()
+        /// <param name="onBelteRelPath">the service runs on a BELTEREL path: the company's jobs name no SQL server, the CRM is
+        /// found through {path}/SQL/SQL.INI and the jobs are asked for by the company number of the basic settings</param>
+        public SyncEnvironment(bool onBelteRelPath = false)
         {
             Baikal = BaikalStandIn.Start(0, Path.Combine(Crm.Folder, "baikal"), ("anna", "anna-pass"), ("ben", "ben-pass"));
             var data = Path.Combine(Crm.Folder, "company-data.json");
             File.WriteAllText(data, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "example", "company-data.json"))
-                                        .Replace("127.0.0.1,14333", Crm.Server));
+                                        .Replace("127.0.0.1,14333", onBelteRelPath ? "" : Crm.Server));
             Company = CompanyServiceStandIn.Start(0, data);
             Settings = new SyncSettings
             {
                 BaikalUrl = Baikal.Url, CompanyServiceUrl = Company.Url, ServiceGroupNumber = "0", IntervalInMinutes = 1,
                 SyncAPIUser = new SyncAPIUser {Username = "syncapi", Password = Misc.EncryptRJ256("api-secret")}
             };
+            if (onBelteRelPath)
+            {
+                Settings.BelteRelPath = Path.Combine(Crm.Folder, "belterel");
+                Directory.CreateDirectory(Path.Combine(Settings.BelteRelPath, "SQL"));
+                File.WriteAllLines(Path.Combine(Settings.BelteRelPath, "SQL", "SQL.INI"), new[]
+                {
+                    "[LOGIN]", $"SERVERNAME={Crm.Server}", $"LOGINNAME={CrmDatabase.User}",
+                    $"PASSWORD={com.belterel.crypt.CodingStringBelteRel.EnCryptString(CrmDatabase.Password)}", $"DATABASENAME={CrmDatabase.Database}"
+                });
+            }
         }
 
         /// <summary>

@@ -69,6 +69,19 @@ namespace MobileSyncService.Tests.Sync
         }
 
         [Fact]
+        public void OnABelteRelPathTheJobsOfTheCompanyNumberRunAgainstItsCrm()
+        {
+            using (var env = new SyncEnvironment(onBelteRelPath: true))
+            {
+                env.Pass();
+                Assert.Equal(2, env.Baikal.Resources("anna", "addressbooks").Count);
+                Assert.Equal(2, env.Baikal.Resources("anna", "calendars").Count);
+                Assert.Equal("1.0.0.0", (string) JObject.Parse(env.Company.ReadData()).SelectToken("Companies[0].SyncVersion"));
+                Assert.Equal("ffadmin", com.belterel.Dev.Username);
+            }
+        }
+
+        [Fact]
         public void AppointmentsGoToBaikalAndComeBackWithTheirChanges()
         {
             using (var env = new SyncEnvironment())

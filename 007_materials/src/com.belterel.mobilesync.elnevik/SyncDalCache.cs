@@ -36,6 +36,7 @@ namespace com.belterel.mobilesync.elnevik
         private static SyncDal TryGetValue(IDal currentUserDal)
         {
             SyncDal dal;
+            lock (_lock)
             if (syncDalCache.ContainsKey(currentUserDal) && syncDalCache.TryGetValue(currentUserDal, out dal))
                 return dal;
             return null;
