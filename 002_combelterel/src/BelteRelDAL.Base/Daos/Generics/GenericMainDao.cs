@@ -77,13 +77,6 @@ namespace com.belterel.dal.BelteRelDAL.Daos.Generics
             return this.GetByCommand(command).FirstOrDefault();
         }
 
-        public virtual bool Exists(Guid dsn)
-        {
-            var command = new SqlCommand($"SELECT Count(DSN) from {TableName} where dsn = @dsn");
-            command.Parameters.Add("@dsn", SqlDbType.UniqueIdentifier).Value = dsn;
-            return (int)DataManager.ExecuteScalar(command) > 0;
-        }
-
         public virtual List<T> GetByColumnValue(string whereColumn, object value)
         {
             DbCommand command = GetCommandForGetByColumnValue(whereColumn,value);

@@ -22,11 +22,8 @@ namespace com.belterel.dal.BelteRelDAL.Daos
 	{
 		private static readonly Logger Logger = LogManager.GetCurrentClassLogger();
 
-		private readonly string _existsQuery = string.Empty;
-
 		public GenericDao()
 		{
-			_existsQuery = $"SELECT Count(DSN) from {TableName} where dsn = @dsn";
 		}
 
 		public void UpdateModifiedDate(T entity, DateTime dateTime)
@@ -65,14 +62,6 @@ namespace com.belterel.dal.BelteRelDAL.Daos
 		{
 			var command = (SqlCommand)GetCommandForGetById(dsn);
 			return GetByCommand(command).FirstOrDefault();
-		}
-
-		public virtual bool Exists(Guid dsn)
-		{
-			var command = new SqlCommand(_existsQuery);
-			command.Parameters.Add("@dsn", SqlDbType.UniqueIdentifier).Value = dsn;
-			var countObj = DataManager.ExecuteScalar(command);
-			return (int)countObj > 0;
 		}
 
 		public virtual List<T> GetByColumnValue(string whereColumn, object value)

@@ -165,6 +165,14 @@ namespace com.belterel.dal.BelteRelDAL.Daos
             return true;
         }
 
+        public virtual bool Exists(Guid dsn)
+        {
+            var command = new SqlCommand($"SELECT Count(DSN) from {TableName} where dsn = @dsn");
+            command.Parameters.Add("@dsn", SqlDbType.UniqueIdentifier).Value = dsn;
+            var countObj = DataManager.ExecuteScalar(command);
+            return (int)countObj > 0;
+        }
+
         public virtual T TryMap(DataRow row)
         {
             return MapToDataObject(row, NewEntity());
