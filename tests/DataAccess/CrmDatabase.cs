@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using com.belterel.crypt;
+using com.belterel.mobilesync.artifacts.Models;
+using com.belterel.utils.MSSQL.Models;
 using SqlServer;
 
 namespace MobileSyncService.Tests.DataAccess
@@ -32,6 +35,29 @@ namespace MobileSyncService.Tests.DataAccess
         public string Server => $"127.0.0.1,{_server.Port}";
 
         public string Folder => _folder;
+
+        /// <summary>
+        /// A BELTEREL folder whose SQL\SQL.INI names this database, with the password coded as the desktop application codes it
+        /// </summary>
+        public string WriteBelteRelPath(string name)
+        {
+            var path = Path.Combine(_folder, name);
+            Directory.CreateDirectory(Path.Combine(path, "SQL"));
+            File.WriteAllLines(Path.Combine(path, "SQL", "SQL.INI"), new[]
+            {
+                "[LOGIN]", $"SERVERNAME={Server}", $"LOGINNAME={CrmDatabase.User}",
+                $"PASSWORD={CodingStringBelteRel.EnCryptString(CrmDatabase.Password)}", $"DATABASENAME={CrmDatabase.Database}"
+            });
+            return path;
+        }
+
+        /// <summary>
+        /// A sync job of the cloud kind that names this database
+        /// </summary>
+        public SynchronisationJob Job => new SynchronisationJob
+        {
+            DbModel = new DataBaseModel {Name = Database, Server = new ServerModel {ServerName = Server, User = User, Password = Password}}
+        };
 
         public com.belterel.Dal NewDal(string login = "anna", bool aclOff = true)
         {

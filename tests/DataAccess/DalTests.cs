@@ -3,7 +3,6 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using com.belterel;
-using com.belterel.crypt;
 using com.belterel.models;
 using com.belterel.models.Enums;
 using com.belterel.utils.MSSQL;
@@ -41,13 +40,7 @@ namespace MobileSyncService.Tests.DataAccess
         [Fact]
         public void DalByBelteRelPathReadsTheServerAndTheCodedPasswordFromSqlIni()
         {
-            var path = Path.Combine(_crm.Folder, "belterel");
-            Directory.CreateDirectory(Path.Combine(path, "SQL"));
-            File.WriteAllLines(Path.Combine(path, "SQL", "SQL.INI"), new[]
-            {
-                "[LOGIN]", $"SERVERNAME={_crm.Server}", $"LOGINNAME={CrmDatabase.User}",
-                $"PASSWORD={CodingStringBelteRel.EnCryptString(CrmDatabase.Password)}", $"DATABASENAME={CrmDatabase.Database}"
-            });
+            var path = _crm.WriteBelteRelPath("belterel");
 
             using (var dal = new Dal(path, "tests"))
             {

@@ -3,7 +3,6 @@ using System.Data;
 using System.IO;
 using System.Reflection;
 using com.belterel;
-using com.belterel.crypt;
 using com.belterel.utils.MSSQL.Models;
 using MobileSyncService.Tests.DataAccess;
 using Xunit;
@@ -37,13 +36,7 @@ namespace MobileSyncService.Tests.Interop
         [Fact]
         public void InitByPathReadsSqlIniAndTheApiUrlAndWritesTheLog()
         {
-            var path = Path.Combine(_crm.Folder, "devpath");
-            Directory.CreateDirectory(Path.Combine(path, "SQL"));
-            File.WriteAllLines(Path.Combine(path, "SQL", "SQL.INI"), new[]
-            {
-                "[LOGIN]", $"SERVERNAME={_crm.Server}", $"LOGINNAME={CrmDatabase.User}",
-                $"PASSWORD={CodingStringBelteRel.EnCryptString(CrmDatabase.Password)}", $"DATABASENAME={CrmDatabase.Database}"
-            });
+            var path = _crm.WriteBelteRelPath("devpath");
             typeof(Dev).GetField("_apiBaseUrl", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(Dev).GetField("fflogger", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 

@@ -3,7 +3,6 @@ using System.IO;
 using Baikal;
 using com.belterel.mobilesync.artifacts.Models;
 using com.belterel.mobilesync.elnevik;
-using com.belterel.utils.MSSQL.Models;
 using MobileSyncService.Tests.DataAccess;
 
 namespace MobileSyncService.Tests.Sync
@@ -23,14 +22,7 @@ namespace MobileSyncService.Tests.Sync
             ElneVik.CheckXTables(Crm.Server, CrmDatabase.Database, CrmDatabase.User, CrmDatabase.Password);
         }
 
-        public SynchronisationJob Job => new SynchronisationJob
-        {
-            DbModel = new DataBaseModel
-            {
-                Name = CrmDatabase.Database,
-                Server = new ServerModel {ServerName = Crm.Server, User = CrmDatabase.User, Password = CrmDatabase.Password}
-            }
-        };
+        public SynchronisationJob Job => Crm.Job;
 
         public CardDav.Client Client(string account)
         {

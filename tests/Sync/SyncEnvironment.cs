@@ -39,13 +39,7 @@ namespace MobileSyncService.Tests.Sync
             };
             if (onBelteRelPath)
             {
-                Settings.BelteRelPath = Path.Combine(Crm.Folder, "belterel");
-                Directory.CreateDirectory(Path.Combine(Settings.BelteRelPath, "SQL"));
-                File.WriteAllLines(Path.Combine(Settings.BelteRelPath, "SQL", "SQL.INI"), new[]
-                {
-                    "[LOGIN]", $"SERVERNAME={Crm.Server}", $"LOGINNAME={CrmDatabase.User}",
-                    $"PASSWORD={com.belterel.crypt.CodingStringBelteRel.EnCryptString(CrmDatabase.Password)}", $"DATABASENAME={CrmDatabase.Database}"
-                });
+                Settings.BelteRelPath = Crm.WriteBelteRelPath("belterel");
             }
         }
 

@@ -162,7 +162,7 @@ namespace MobileSyncService.Tests.Sync
             using (var env = new SyncEnvironment())
             {
                 var skip = typeof(JobWorker).GetMethod("SkipWhenAddressCountGreaterOrEqualsThen", BindingFlags.Instance | BindingFlags.NonPublic);
-                var elneVik = new ElneVik(new SyncBackendsJob(env).Job, "anna");
+                var elneVik = new ElneVik(env.Crm.Job, "anna");
                 var user = new SyncUser {Username = "anna", BaikalAccount = "anna"};
 
                 Assert.False((bool) skip.Invoke(env.Worker, new object[] {5000, user, elneVik, 5000}));
@@ -176,21 +176,6 @@ namespace MobileSyncService.Tests.Sync
                     Assert.Contains(AppointmentsAnna, dal.ActivityCharacteristic.GetByEntityId(note.DSN).Select(c => c.DSN));
                 }
             }
-        }
-
-        private class SyncBackendsJob
-        {
-            private readonly SyncEnvironment _env;
-            public SyncBackendsJob(SyncEnvironment env) => _env = env;
-
-            public SynchronisationJob Job => new SynchronisationJob
-            {
-                DbModel = new com.belterel.utils.MSSQL.Models.DataBaseModel
-                {
-                    Name = DataAccess.CrmDatabase.Database,
-                    Server = new com.belterel.utils.MSSQL.Models.ServerModel {ServerName = _env.Crm.Server, User = "sa", Password = "secret"}
-                }
-            };
         }
     }
 }
