@@ -17,6 +17,7 @@ namespace MobileSyncService.Tests.Sync
         private static readonly Guid MobileAnna = Guid.Parse("c0000000-0000-0000-0000-00000000a001");
         private static readonly Guid AppointmentsAnna = Guid.Parse("c0000000-0000-0000-0000-00000000a002");
         private static readonly Guid BesprechungKorn = Guid.Parse("a0000000-0000-0000-0000-000000000001");
+        private static readonly Guid BesichtigungLind = Guid.Parse("a0000000-0000-0000-0000-000000000002");
 
         private const string PhoneCard = "BEGIN:VCARD\r\nVERSION:3.0\r\nN:Neu;Nora;;;\r\nFN:Nora Neu\r\nORG:Neu & Partner\r\n" +
                                          "ADR;TYPE=WORK:;;Ring 7;Leipzig;;04109;\r\nEMAIL;TYPE=INTERNET:nora@neu.example\r\nUID:phone-1\r\nEND:VCARD\r\n";
@@ -139,10 +140,13 @@ namespace MobileSyncService.Tests.Sync
                 var ostCard = ost.ToString().ToUpper() + ".vcf";
                 Assert.True(env.Baikal.Resources("anna", "addressbooks").ContainsKey(ostCard));
                 Assert.True(env.Baikal.DeleteResource("anna", "addressbooks", lindCard));
+                Assert.True(env.Baikal.DeleteResource("anna", "calendars", BesichtigungLind.ToString().ToUpper() + ".ics"));
                 using (var dal = env.Dal())
                 {
                     dal.AddressCharacteristic.RemoveCharacteristic(ost, MobileAnna);
                     dal.Address.Save(dal.Address.GetById(ost));
+                    dal.ActivityCharacteristic.RemoveCharacteristic(BesprechungKorn, AppointmentsAnna);
+                    dal.Activity.Save(dal.Activity.GetById(BesprechungKorn));
                 }
 
                 env.Pass();
@@ -150,8 +154,11 @@ namespace MobileSyncService.Tests.Sync
                 {
                     Assert.NotNull(dal.Address.GetById(Lind));
                     Assert.DoesNotContain(MobileAnna, dal.AddressCharacteristic.GetByEntityId(Lind).Select(c => c.DSN));
+                    Assert.NotNull(dal.Activity.GetById(BesichtigungLind));
+                    Assert.DoesNotContain(AppointmentsAnna, dal.ActivityCharacteristic.GetByEntityId(BesichtigungLind).Select(c => c.DSN));
                 }
                 Assert.False(env.Baikal.Resources("anna", "addressbooks").ContainsKey(ostCard));
+                Assert.False(env.Baikal.Resources("anna", "calendars").ContainsKey(BesprechungKorn.ToString().ToUpper() + ".ics"));
                 Assert.True(env.Baikal.Resources("anna", "addressbooks").ContainsKey(Korn.ToString().ToUpper() + ".vcf"));
             }
         }

@@ -371,13 +371,13 @@ namespace com.belterel.mobilesync.elnevik
         var appointment = model.LeftEntity.Value as Activity;
         if (appointment == null) return;
 
-        if (CurrentUser.OutlookContactCharacteristicDsnList.Count > 0)
+        if (CurrentUser.ToDoListCharacteristicDsnList.Count > 0)
         {
           // ReSharper disable once ReplaceWithSingleCallToAny
           if (Dal.ActivityCharacteristic.GetByEntityId(model.LeftItemId).Count(
-                p => p.DSN == CurrentUser.OutlookContactCharacteristicDsnList.FirstOrDefault()) > 0)
+                p => p.DSN == CurrentUser.ToDoListCharacteristicDsnList.FirstOrDefault()) > 0)
           {
-            Dal.ActivityCharacteristic.RemoveCharacteristic(appointment.DSN, CurrentUser.OutlookContactCharacteristicDsnList.FirstOrDefault());
+            Dal.ActivityCharacteristic.RemoveCharacteristic(appointment.DSN, CurrentUser.ToDoListCharacteristicDsnList.FirstOrDefault());
             try
             {
               var model1 = Dal.Activity.GetById(model.LeftItemId);
