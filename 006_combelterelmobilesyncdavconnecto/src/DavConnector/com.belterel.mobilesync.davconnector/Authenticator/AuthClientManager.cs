@@ -67,7 +67,7 @@ namespace com.belterel.mobilesync.davconnector.Authenticator
             {
                 return true;
             }
-            return (token.Expiration <= DateTime.UtcNow.AddMinutes(-15));
+            return (token.Expiration <= DateTime.UtcNow.AddMinutes(15));
         }
         private static ResponseToken GetToken(ResponseToken currentToken, SyncAPIUser apiUser)
         {
