@@ -48,8 +48,8 @@ namespace com.belterel
         /// </summary>
         public static string PrefixEventHandlerInTags(string html)
         {
-            return getRegEx(@"(<[^>]*?\s)(on[a-z]+\s*=)", m_RegexOptions)
-                .Replace(html ?? string.Empty, m => m.Groups[1].Value + DisabledPrefix + m.Groups[2].Value);
+            return getRegEx(@"(?<=<[^>]*\s)(on[a-z]+\s*=)", m_RegexOptions)
+                .Replace(html ?? string.Empty, m => DisabledPrefix + m.Groups[1].Value);
         }
 
         /// <summary>
@@ -57,8 +57,8 @@ namespace com.belterel
         /// </summary>
         public static string PrefixInlinedJsInTags(string html)
         {
-            return getRegEx(@"(<[^>]*?=\s*[""']?\s*)((?:java|vb)script\s*:)", m_RegexOptions)
-                .Replace(html ?? string.Empty, m => m.Groups[1].Value + DisabledPrefix + m.Groups[2].Value);
+            return getRegEx(@"(?<=<[^>]*=\s*[""']?\s*)((?:java|vb)script\s*:)", m_RegexOptions)
+                .Replace(html ?? string.Empty, m => DisabledPrefix + m.Groups[1].Value);
         }
 
         /// <summary>

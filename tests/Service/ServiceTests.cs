@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using com.belterel.mobilesync.artifacts;
 using com.belterel.mobilesync.configuration;
 using MobileSyncService.Tests.Sync;
@@ -22,6 +24,36 @@ namespace MobileSyncService.Tests.Service
             Assert.Equal(25, Program.ShouldNotClashWithSyncIntervall(new SyncSettings {IntervalInMinutes = 30, AutoCheckUpdatesIntervall = 25}));
             Assert.Equal(1, Program.ShouldNotClashWithSyncIntervall(new SyncSettings {IntervalInMinutes = 1, AutoCheckUpdatesIntervall = 59}));
             Assert.Equal(7, Program.ShouldNotClashWithSyncIntervall(new SyncSettings {IntervalInMinutes = 5, AutoCheckUpdatesIntervall = 0}));
+        }
+
+        [Fact]
+        public void TheDefaultIntervalMinusOneWaitsForTheNextPassInsteadOfFailing()
+        {
+            var failures = 0;
+            EventHandler<UnobservedTaskExceptionEventArgs> failed = (s, e) =>
+            {
+                if (e.Exception.InnerException is ArgumentOutOfRangeException) Interlocked.Increment(ref failures);
+            };
+            TaskScheduler.UnobservedTaskException += failed;
+            try
+            {
+                var settings = new SyncSettings {IntervalInMinutes = -1, AutoUpdate = false};
+                settings.SyncAPIUser.Username = null;
+
+                Assert.True(new MobileSyncServiceStarter(settings).Start(null));
+
+                for (var i = 0; i < 20 && failures == 0; i++)
+                {
+                    Thread.Sleep(100);
+                    GC.Collect();
+                    GC.WaitForPendingFinalizers();
+                }
+                Assert.Equal(0, failures);
+            }
+            finally
+            {
+                TaskScheduler.UnobservedTaskException -= failed;
+            }
         }
 
         [Fact]

@@ -33,5 +33,19 @@ namespace MobileSyncService.Tests.Utils
             Assert.Equal("<a href=\"https://example.org\">", util.FormatLinksWithHttps("<a href=\"//example.org\">"));
             Assert.Equal("a &amp; b", util.ASCII2HTML("a & b"));
         }
+
+        [Fact]
+        public void EveryHandlerAndScriptLinkOfATagIsDisarmedNotOnlyTheFirst()
+        {
+            var cleaned = new Util().RemoveCriticalHtmlTags("<img onload=\"a()\" onerror=\"b()\" src=\"javascript:c()\" lowsrc=\"javascript:d()\">");
+
+            Assert.Equal("<img x-disabled-onload=\"a()\" x-disabled-onerror=\"b()\" src=\"x-disabled-javascript:c()\" lowsrc=\"x-disabled-javascript:d()\">", cleaned);
+        }
+
+        [Fact]
+        public void AnUnquotedProtocolRelativeLinkBecomesAnHttpsLinkWithoutAStrayQuote()
+        {
+            Assert.Equal("<a href=https://example.org>x</a>", new Util().FormatLinksWithHttps("<a href=//example.org>x</a>"));
+        }
     }
 }

@@ -56,7 +56,7 @@ namespace com.belterel.utils.COM
         public string FormatLinksWithHttps(string pHTML)
         {
             StringBuilder stringBuilder = new StringBuilder(pHTML);
-            stringBuilder.Replace("href=//", "href=\"https://");
+            stringBuilder.Replace("href=//", "href=https://");
             stringBuilder.Replace("href=\"//", "href=\"https://");
             stringBuilder.Replace("url(//", "url(https://");
             return stringBuilder.ToString();

@@ -13,9 +13,9 @@ namespace com.belterel.utils.Ini
                 var lines = File.ReadAllLines(iniPath, Encoding.GetEncoding(0));
                 foreach (var line in lines)
                 {
-                    if (line.StartsWith(key, StringComparison.OrdinalIgnoreCase))
+                    if (line.StartsWith(key + "=", StringComparison.OrdinalIgnoreCase))
                     {
-                        return line.ToUpper().Replace(key.ToUpper()+"=","");
+                        return line.Substring(key.Length + 1);
                     }
                 }
             }

@@ -10,9 +10,9 @@ namespace com.belterel.utils.Logging
 
         public string AppName = "";
 
-        private static User CurrentUser;
+        private User CurrentUser;
 
-        private static BasicSetting CompanySettings;
+        private BasicSetting CompanySettings;
 
         public string logs {get;set;}
 
@@ -27,8 +27,8 @@ namespace com.belterel.utils.Logging
                 Directory.CreateDirectory(Path.Combine(pfad, "system", "Controls"));
             }
             logger._path = log;
-            CurrentUser = currentUser;
-            CompanySettings = companySettings;
+            logger.CurrentUser = currentUser;
+            logger.CompanySettings = companySettings;
             return logger;
         }
 
@@ -74,7 +74,7 @@ namespace com.belterel.utils.Logging
             {
                 try
                 {
-                    using (var fileStream = System.IO.File.OpenWrite(_path))
+                    using (var fileStream = System.IO.File.Create(_path))
                     using (var outStream = new StreamWriter(fileStream))
                     {
                         outStream.WriteLine("");

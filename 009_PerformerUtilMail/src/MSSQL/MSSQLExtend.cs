@@ -148,7 +148,7 @@ namespace com.belterel.utils.MSSQL
             try
             {
                 var con = new SqlConnection(ConnectionString(server, user, pass));
-                var cmd = new SqlCommand("sp_helpdb", con) { CommandTimeout = 60 * 1000 };
+                var cmd = new SqlCommand("sp_helpdb", con) { CommandTimeout = 60 };
                 con.Open();
 
                 try
@@ -165,6 +165,7 @@ namespace com.belterel.utils.MSSQL
                 }
                 catch
                 {
+                    throw;
                 }
                 finally
                 {

@@ -71,7 +71,7 @@ namespace ZalmeNia
         {
             Task.Run(() =>
             {
-                System.Threading.Thread.Sleep(Convert.ToInt32(TimeSpan.FromMinutes(_syncSettings.IntervalInMinutes).TotalMilliseconds));
+                System.Threading.Thread.Sleep(Convert.ToInt32(TimeSpan.FromMinutes(_syncSettings.IntervalInMinutes == -1 ? Program.DefaultIntervall : _syncSettings.IntervalInMinutes).TotalMilliseconds));
                 Start(null);
             });
         }

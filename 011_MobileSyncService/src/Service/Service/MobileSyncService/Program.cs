@@ -18,7 +18,7 @@ namespace ZalmeNia
 
         private static Timer timer;
 
-        private const int DefaultIntervall = 30;
+        internal const int DefaultIntervall = 30;
         private const int DefaultIntervallUpdate = 10;
 
         /// <summary>
