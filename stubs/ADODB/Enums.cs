@@ -28,6 +28,7 @@ namespace ADODB
         adLongVarChar = 201,
         adVarWChar = 202,
         adLongVarWChar = 203,
+        adLongVarBinary = 205,
     }
 
     /// <summary>Attributes given to <see cref="Fields.Append"/>.</summary>

@@ -3,6 +3,9 @@ using System.Data;
 using System.IO;
 using System.Reflection;
 using com.belterel;
+using com.belterel.dev.Interop.Impl;
+using com.belterel.dev.Interop.Impl.FFInjection;
+using com.belterel.models;
 using com.belterel.utils.MSSQL.Models;
 using MobileSyncService.Tests.DataAccess;
 using Xunit;
@@ -77,6 +80,90 @@ namespace MobileSyncService.Tests.Interop
             Assert.Equal(DataRowState.Modified, row.RowState);
             Assert.Equal("Korn", row["name", DataRowVersion.Original]);
             Assert.Equal("Korn & Söhne", row["name"]);
+        }
+
+        [Fact]
+        public void RecordsetBridgeCarriesABinaryColumnAsBinaryBothWays()
+        {
+            var dsn = Guid.NewGuid();
+            var table = new DataTable("AKTEN");
+            table.Columns.Add("DSN", typeof(Guid));
+            table.Columns.Add("Blob", typeof(byte[]));
+            table.Rows.Add(dsn, new byte[] {0x25, 0x50, 0x44, 0x46});
+
+            var rs = RecordsetBridge.ConvertDataTableToRecordset(table, dsn);
+            Assert.Equal(ADODB.DataTypeEnum.adLongVarBinary, rs.Fields["Blob"].Type);
+
+            var back = RecordsetBridge.ConvertRecordsetToDataTable(rs);
+            Assert.Equal(new byte[] {0x25, 0x50, 0x44, 0x46}, back.Rows[0]["Blob"]);
+        }
+
+        [Fact]
+        public void RecordsetBridgeReadsAFixedLengthCharacterFieldAsText()
+        {
+            ADODB.Recordset rs = new ADODB.RecordsetClass();
+            rs.Fields.Append("DSN", ADODB.DataTypeEnum.adGUID, 38, ADODB.FieldAttributeEnum.adFldMayBeNull);
+            rs.Fields.Append("PLZ", ADODB.DataTypeEnum.adChar, 5, ADODB.FieldAttributeEnum.adFldMayBeNull);
+            rs.Open(Missing.Value, Missing.Value, ADODB.CursorTypeEnum.adOpenUnspecified, ADODB.LockTypeEnum.adLockUnspecified, 0);
+            rs.AddNew();
+            rs.Fields["DSN"].Value = Guid.NewGuid().ToString("B").ToUpper();
+            rs.Fields["PLZ"].Value = "80331";
+            rs.UpdateBatch();
+
+            var table = RecordsetBridge.ConvertRecordsetToDataTable(rs);
+
+            Assert.Equal("80331", table.Rows[0]["PLZ"]);
+        }
+
+        [Fact]
+        public void BeforeExecuteCommandHandsTheCancelOfTheHandlerBackToTheHost()
+        {
+            var events = new FFEvents();
+            events.OnEventCalled += (name, param) =>
+            {
+                param[2] = "Löschen".Equals(param[1]);
+                return "";
+            };
+
+            object cancel = false;
+            events.BeforeExecuteCommand("F_AD", "Löschen", ref cancel);
+            Assert.Equal(true, cancel);
+
+            events.BeforeExecuteCommand("F_AD", "Drucken", ref cancel);
+            Assert.Equal(false, cancel);
+        }
+
+        [Fact]
+        public void SelectRowOfAnAddressNotInTheListSelectsNoRow()
+        {
+            var host = new PaneHost();
+            host.Pane.list.MaxRows = 2;
+            host.Pane.list.Col = 1;
+            host.Pane.list.Row = 1;
+            host.Pane.list.Text = Guid.NewGuid().ToString("B");
+            host.Pane.list.Row = 2;
+            var listed = Guid.NewGuid();
+            host.Pane.list.Text = listed.ToString("B");
+            var pane = new FFPane<Address>(host);
+
+            pane.SelectRow(new Address {DSN = Guid.NewGuid()});
+            Assert.Equal(-1, host.Pane.list.GetMultiSelItem(0));
+
+            pane.SelectRow(new Address {DSN = listed});
+            Assert.Equal(2, host.Pane.list.GetMultiSelItem(0));
+            Assert.Equal(-1, host.Pane.list.GetMultiSelItem(2));
+        }
+
+        public class PaneHost
+        {
+            public FakePane Pane = new FakePane();
+
+            public object Panes(string name) => Pane;
+        }
+
+        public class FakePane
+        {
+            public FPUSpreadADO.fpSpread list = new FPUSpreadADO.fpSpread();
         }
     }
 }

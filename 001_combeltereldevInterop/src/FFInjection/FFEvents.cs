@@ -103,6 +103,7 @@ namespace com.belterel.dev.Interop.Impl.FFInjection
     {
       object[] i = new object [] {strPane, strCommand, blnCancel};
       CallEvent("BeforeExecuteCommand", i);
+      blnCancel = i[2];
       return;
     }
 

@@ -192,7 +192,7 @@ namespace com.belterel.Interop.Impl
 
         public void RefreshActivePane(string strShouldBePane = "", string strShouldBeDSN = "")
         {
-            if (Dev.Application.VersionMajor() < 20 && Dev.Application.VersionBuild() < 837)
+            if (Dev.Application.VersionMajor() < 19 || (Dev.Application.VersionMajor() < 20 && Dev.Application.VersionBuild() < 837))
             {
                 throw new Exception("Diese Funktion wird erst ab 19.0.837 unterstützt");
             }
@@ -201,7 +201,7 @@ namespace com.belterel.Interop.Impl
 
         public void SaveActivePane(string strShouldBePane = "", string strShouldBeDSN = "")
         {
-            if (Dev.Application.VersionMajor() < 20 && Dev.Application.VersionBuild() < 837)
+            if (Dev.Application.VersionMajor() < 19 || (Dev.Application.VersionMajor() < 20 && Dev.Application.VersionBuild() < 837))
             {
                 throw new Exception("Diese Funktion wird erst ab 19.0.837 unterstützt");
             }
@@ -210,7 +210,7 @@ namespace com.belterel.Interop.Impl
 
         public void AbortAndReloadActivePane(string strShouldBePane = "", string strShouldBeDSN = "")
         {
-            if (Dev.Application.VersionMajor() < 20 && Dev.Application.VersionBuild() < 837)
+            if (Dev.Application.VersionMajor() < 19 || (Dev.Application.VersionMajor() < 20 && Dev.Application.VersionBuild() < 837))
             {
                 throw new Exception("Diese Funktion wird erst ab 19.0.837 unterstützt");
             }
@@ -219,7 +219,7 @@ namespace com.belterel.Interop.Impl
 
         public void AutoSwitchActivePane(string strShouldBePane = "", string strShouldBeDSN = "")
         {
-            if (Dev.Application.VersionMajor() < 20 && Dev.Application.VersionBuild() < 926)
+            if (Dev.Application.VersionMajor() < 19 || (Dev.Application.VersionMajor() < 20 && Dev.Application.VersionBuild() < 926))
             {
                 throw new Exception("Diese Funktion wird erst ab 19.0.927 unterstützt");
             }

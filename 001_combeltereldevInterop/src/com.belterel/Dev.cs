@@ -379,9 +379,9 @@ namespace com.belterel
                         string translatedMessage = (string)prp.GetValue(ctrl, null);
                     }
                 }
-                foreach (var item in ctrl.Items)
+                foreach (var item in ctrl.Items.OfType<ToolStripMenuItem>())
                 {
-                    TranslateMenu((ToolStripMenuItem)item);
+                    TranslateMenu(item);
                 }
 
             }

@@ -532,9 +532,11 @@ or stichwort like '%' + @searchString + '%'
                     Guid dsn = Guid.Empty;
                     if (Guid.TryParse(list.Text, out dsn) && dsn == GetGuidFromModel(entity))
                     {
-                        break;
+                        list.SelModeSelected = true;
+                        return;
                     }
                 }
+                return;
             }
 
             list.SelModeSelected = true;

@@ -145,8 +145,8 @@ namespace com.belterel.dev.Interop.Impl
 
                     var strValue = GetSinglePlatzhalter(entitiy, strPlaceholder.Trim('{', '}'), blnHtml, strDefault);
 
-                    nInd -= strPlaceholder.Length;
-                    strSearch = strSearch.ReplaceFirst(strPlaceholder, strValue);
+                    nInd += strValue.Length - strPlaceholder.Length;
+                    strSearch = strSearch.Remove(nInd - strValue.Length, strPlaceholder.Length).Insert(nInd - strValue.Length, strValue);
 
                     strPlaceholder = "";
                 }

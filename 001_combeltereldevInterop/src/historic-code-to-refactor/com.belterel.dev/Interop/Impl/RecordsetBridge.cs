@@ -152,7 +152,7 @@ namespace com.belterel.dev.Interop.Impl
                     return DataTypeEnum.adUnsignedBigInt;
 
                 case "byte[]":
-                    return DataTypeEnum.adDBTimeStamp;
+                    return DataTypeEnum.adLongVarBinary;
             }
 
             return DataTypeEnum.adVariant;
@@ -299,7 +299,7 @@ namespace com.belterel.dev.Interop.Impl
                     return typeof(byte);
 
                 case DataTypeEnum.adChar:
-                    return typeof(char);
+                    return typeof(string);
 
                 case DataTypeEnum.adDate:
                     return typeof(DateTime);
@@ -345,6 +345,9 @@ namespace com.belterel.dev.Interop.Impl
 
                 case DataTypeEnum.adUnsignedBigInt:
                     return typeof(ulong);
+
+                case DataTypeEnum.adLongVarBinary:
+                    return typeof(byte[]);
                 default:
                     return typeof(string);
             }
