@@ -118,6 +118,64 @@ namespace MobileSyncService.Tests.Sync
         }
 
         [Fact]
+        public void AnEventFromThePhoneGetsTheUsersAppointmentCharacteristicWhenNoCharacteristicBelongsToTheUser()
+        {
+            using (var env = new SyncEnvironment())
+            {
+                using (var dal = env.Dal())
+                {
+                    var termineAnna = dal.Characteristic.GetById(AppointmentsAnna);
+                    termineAnna.UserName = null;
+                    dal.Characteristic.Save(termineAnna);
+                }
+                env.Pass();
+
+                env.Baikal.PutResource("anna", "calendars", "phone-event-1.ics", PhoneEvent("Zahnarzt", DateTime.Today.AddDays(4).AddHours(9)));
+                env.Pass();
+                using (var dal = env.Dal())
+                {
+                    var dentist = dal.Activity.GetByColumnValue("Subject", "Zahnarzt").Single();
+                    Assert.Contains(AppointmentsAnna, dal.ActivityCharacteristic.GetByEntityId(dentist.DSN).Select(c => c.DSN));
+                }
+            }
+        }
+
+        [Fact]
+        public void ALinkedContactLeavesThePhoneWhenItsAppointmentNoLongerSyncs()
+        {
+            using (var env = new SyncEnvironment())
+            {
+                Guid west;
+                using (var dal = env.Dal())
+                {
+                    var address = dal.Address.NewEntity();
+                    address.Company = "West KG";
+                    address.Surname = "West";
+                    dal.Address.Save(address);
+                    west = address.DSN;
+                    var besichtigung = dal.Activity.GetById(BesichtigungLind);
+                    besichtigung.Address1DSN = west;
+                    dal.Activity.Save(besichtigung);
+                }
+                env.Pass();
+                var westCard = west.ToString().ToUpper() + ".vcf";
+                Assert.True(env.Baikal.Resources("anna", "addressbooks").ContainsKey(westCard));
+
+                using (var dal = env.Dal())
+                {
+                    dal.ActivityCharacteristic.RemoveCharacteristic(BesichtigungLind, AppointmentsAnna);
+                    dal.Activity.Save(dal.Activity.GetById(BesichtigungLind));
+                }
+                // the event leaves the phone on the pass after the phone reported it back; the contact on the pass after that
+                env.Pass();
+                env.Pass();
+                env.Pass();
+                Assert.False(env.Baikal.Resources("anna", "addressbooks").ContainsKey(westCard));
+                Assert.True(env.Baikal.Resources("anna", "addressbooks").ContainsKey(Korn.ToString().ToUpper() + ".vcf"));
+            }
+        }
+
+        [Fact]
         public void ADeleteOnEitherSideReachesTheOther()
         {
             using (var env = new SyncEnvironment())

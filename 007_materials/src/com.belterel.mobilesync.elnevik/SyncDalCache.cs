@@ -44,9 +44,9 @@ namespace com.belterel.mobilesync.elnevik
 
         public static void ClearByDal(IDal currentUserDal)
         {
-            if (syncDalCache.ContainsKey(currentUserDal))
+            lock (_lock)
             {
-                lock (_lock)
+                if (syncDalCache.ContainsKey(currentUserDal))
                 {
                     syncDalCache.Remove(currentUserDal);
                 }

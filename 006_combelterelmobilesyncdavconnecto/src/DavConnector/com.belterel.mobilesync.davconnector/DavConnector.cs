@@ -45,6 +45,7 @@ namespace com.belterel.mobilesync.davconnector
                         }
                         catch (Exception)
                         {
+                            throw;
                         }
                     }
                 }

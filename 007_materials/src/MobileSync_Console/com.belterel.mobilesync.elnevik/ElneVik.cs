@@ -351,7 +351,7 @@ namespace com.belterel.mobilesync.elnevik
           var userCharacteristics = Dal.ActivityCharacteristic.GetByEntityId(activity.DSN);
           foreach (var syncmkm in CurrentUser.ToDoListCharacteristicDsnList)
           {
-            if (userCharacteristics.Any(p => p.DSN == syncmkm))
+            if (!userCharacteristics.Any(p => p.DSN == syncmkm))
             {
               Dal.ActivityCharacteristic.AddCharacteristic(activity.DSN, syncmkm);
             }
@@ -419,7 +419,7 @@ namespace com.belterel.mobilesync.elnevik
       }
       catch (Exception ex)
       {
-
+        throw;
       }
       finally
       {

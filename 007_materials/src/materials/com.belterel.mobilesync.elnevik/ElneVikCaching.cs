@@ -32,6 +32,7 @@ namespace com.belterel.mobilesync.elnevik
 			ElneVikCaching.userCache.Clear();
 			ElneVikCaching.userGroupCache.Clear();
 			ElneVikCaching.userActivityCache.Clear();
+			ElneVikCaching.activityTypes.Clear();
 			ElneVikCaching._dirtyLocks.Clear();
 		}
 

@@ -49,6 +49,10 @@ namespace com.belterel.mobilesync.elnevik.Daos
 			}
 			entities.ForEach((AppointmentSyncModel item) => {
 				Activity value = item.LeftEntity.Value as Activity;
+				if (value == null)
+				{
+					return;
+				}
 				item.AD1_DSN = value.Address1DSN;
 				item.AD2_DSN = value.Address2DSN;
 			});
