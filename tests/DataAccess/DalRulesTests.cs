@@ -18,8 +18,18 @@ using Xunit;
 
 namespace MobileSyncService.Tests.DataAccess
 {
-    public class DalRulesTests
+    public class DalRulesTests : IClassFixture<CrmDatabase>
     {
+        private static readonly Guid Anna = Guid.Parse("b0000000-0000-0000-0000-00000000000a");
+        private static readonly Guid Korn = Guid.Parse("ad000000-0000-0000-0000-000000000001");
+
+        private readonly CrmDatabase _crm;
+
+        public DalRulesTests(CrmDatabase crm)
+        {
+            _crm = crm;
+        }
+
         [Fact]
         public void DataMapperTurnsEmptyValuesIntoNullAndBack()
         {
@@ -84,8 +94,140 @@ namespace MobileSyncService.Tests.DataAccess
             var ini = new RecordingIni();
             var user = Guid.NewGuid();
 
-            Assert.Equal("Mandant/Branche", ini.MandantComboboxValue("Branche", user, "-"));
+            Assert.Equal("MANDANT/Branche", ini.MandantComboboxValue("Branche", user, "-"));
             Assert.Equal((IniType.ffw, user, "-"), ini.Asked.Single());
+        }
+
+        [Fact]
+        public void ComboboxValuesAreReadFromTheSectionTheCallerNames()
+        {
+            var ini = new RecordingIni();
+            var user = Guid.NewGuid();
+
+            Assert.Equal("Rechnung/Zahlart", ini.ComboboxValue("Rechnung", "Zahlart", user));
+            Assert.Equal("Projekt/Status", ini.ComboboxValue("Projekt", "Status", user, "-"));
+        }
+
+        [Fact]
+        public void AnIniValueSetBackToItsDefaultIsReadAsTheDefaultAgain()
+        {
+            using (var dal = _crm.NewDal("anna"))
+            {
+                Assert.True(dal.Ini.SetIniValue(IniType.USERINI, "MobileSync", "Stamp", Anna, "7"));
+                Assert.Equal("7", dal.Ini.GetIniValue(IniType.USERINI, "MobileSync", "Stamp", Anna));
+
+                Assert.True(dal.Ini.SetIniValue(IniType.USERINI, "MobileSync", "Stamp", Anna, ""));
+                Assert.Equal("", dal.Ini.GetIniValue(IniType.USERINI, "MobileSync", "Stamp", Anna));
+            }
+        }
+
+        [Fact]
+        public void AnUnknownLoginNameHasNoUserDsn()
+        {
+            using (var dal = _crm.NewDal("anna"))
+            {
+                Assert.Equal(Anna, dal.Users.GetUserDsnByLoginName("anna"));
+                Assert.Equal(Guid.Empty, dal.Users.GetUserDsnByLoginName("nobody"));
+            }
+        }
+
+        [Fact]
+        public void TheNextIdentifierCountsOnFromTheLastOneOfItsPrefix()
+        {
+            using (var dal = _crm.NewDal("anna"))
+            {
+                Execute(dal, "INSERT INTO AD (DSN, firma, Kennung) VALUES (@dsn, 'Klein KG', 'Kd       7')", Guid.NewGuid());
+                Execute(dal, "INSERT INTO AD (DSN, firma, Kennung) VALUES (@dsn, 'Filiale 1', 'K1       4')", Guid.NewGuid());
+
+                Assert.Equal("Kd       8", dal.BelteRelId.SeekNextKennung("AD", "Kd"));
+                Assert.Equal("K1       5", dal.BelteRelId.SeekNextKennung("AD", "K1"));
+            }
+        }
+
+        [Fact]
+        public void SavingAnAddressKeepsTheColumnsItsModelDoesNotMap()
+        {
+            var dsn = Guid.NewGuid();
+            using (var dal = _crm.NewDal("anna"))
+            {
+                dal.DataManager.ExecuteNonQuery(new SqlCommand("ALTER TABLE AD ADD [Umsatzklasse] int NULL"));
+                Execute(dal, "INSERT INTO AD (DSN, firma, Kennung, Umsatzklasse) VALUES (@dsn, 'Stamm AG', 'AD      80', 3)", dsn);
+
+                var address = dal.Address.GetById(dsn);
+                address.City = "Halle";
+                dal.Address.Save(address);
+
+                var added = dal.Address.NewEntity();
+                added.Company = "Neu AG";
+                dal.Address.Save(added);
+
+                var read = new SqlCommand("SELECT DSN, ort, Umsatzklasse FROM AD WHERE DSN IN (@dsn, @added)");
+                read.Parameters.AddWithValue("@dsn", dsn);
+                read.Parameters.AddWithValue("@added", added.DSN);
+                var rows = dal.DataManager.FillDataTable(read).Rows.Cast<DataRow>().ToDictionary(r => (Guid) r["DSN"]);
+                Assert.Equal(("Halle", 3), ((string) rows[dsn]["ort"], Convert.ToInt32(rows[dsn]["Umsatzklasse"])));
+                Assert.Equal(0, Convert.ToInt32(rows[added.DSN]["Umsatzklasse"]));
+            }
+        }
+
+        [Fact]
+        public void AnAddressWithoutOwnerIsSavedAndDeletedWithRightsChecked()
+        {
+            var dsn = Guid.NewGuid();
+            using (var dal = _crm.NewDal("anna", aclOff: false))
+            {
+                Execute(dal, "INSERT INTO AD (DSN, firma, Kennung) VALUES (@dsn, 'Ohne Besitzer', 'AD      90')", dsn);
+
+                var address = dal.Address.GetById(dsn);
+                address.City = "Leipzig";
+                dal.Address.Save(address);
+                Assert.Equal("Leipzig", dal.Address.GetById(dsn).City);
+
+                dal.Address.Delete(address);
+                Assert.Null(dal.Address.GetById(dsn));
+            }
+        }
+
+        [Fact]
+        public void SavingAListReturnsOnlyTheEntriesTheUserMaySave()
+        {
+            using (var dal = _crm.NewDal("anna"))
+            {
+                var cmd = new SqlCommand("INSERT INTO BEN (DSN, name, login_name, aktiv, RECHTE_FENSTER) VALUES (@dsn, 'Dora Dorn', 'dora', 1, @rights)");
+                cmd.Parameters.AddWithValue("@dsn", Guid.NewGuid());
+                cmd.Parameters.AddWithValue("@rights", string.Join("\r\n", "1", "0", "0", "0", "0", "0", "0", "0", "0"));
+                dal.DataManager.ExecuteNonQuery(cmd);
+            }
+
+            using (var dora = _crm.NewDal("dora"))
+            {
+                var address = dora.Address.NewEntity();
+                address.Company = "Nicht Erlaubt GmbH";
+
+                Assert.Empty(dora.Address.Save(new List<Address> {address}));
+                Assert.Null(dora.Address.GetById(address.DSN));
+            }
+        }
+
+        [Fact]
+        public void TheContactPictureOfAnAddressIsOnlyABlobLinkedToTheAddressTable()
+        {
+            using (var dal = _crm.NewDal("anna"))
+            {
+                var cmd = new SqlCommand("INSERT INTO BLOB (DSN, strSourceFilename, strLinkTable, uidLINK_DSN) VALUES (@dsn, 'protokoll.pdf', 'AKT', @link)");
+                cmd.Parameters.AddWithValue("@dsn", Guid.NewGuid());
+                cmd.Parameters.AddWithValue("@link", Korn);
+                dal.DataManager.ExecuteNonQuery(cmd);
+
+                Assert.Null(dal.Address.GetById(Korn).ContactPicture.Value);
+            }
+        }
+
+        private static void Execute(com.belterel.Dal dal, string sql, Guid dsn)
+        {
+            var cmd = new SqlCommand(sql);
+            cmd.Parameters.AddWithValue("@dsn", dsn);
+            dal.DataManager.ExecuteNonQuery(cmd);
         }
 
         [Fact]

@@ -54,7 +54,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
             command.Parameters.Add("Name", System.Data.SqlDbType.VarChar);
             command.Parameters["Name"].Value = name;
 
-            return GetByCommand(command).FirstOrDefault().DSN;
+            return GetByCommand(command).FirstOrDefault()?.DSN ?? Guid.Empty;
         }
         
         public User GetByAddressDsn(Guid addressDsn)

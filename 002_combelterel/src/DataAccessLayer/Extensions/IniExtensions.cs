@@ -11,13 +11,13 @@ namespace com.belterel.dal.BelteRelDAL.Extensions
 
 		public static string ComboboxValue(this IIniDao iniDao, string key, string combobox, Guid userId)
 		{
-			return ComboboxValue(iniDao, "MANDANT", combobox, userId, null);
+			return ComboboxValue(iniDao, key, combobox, userId, null);
 		}
 
 
 		public static string ComboboxValue(this IIniDao iniDao, string key, string combobox, Guid userId, string @default)
 		{
-			return iniDao.GetIniValue(IniType.ffw, "Mandant", combobox, userId, @default);
+			return iniDao.GetIniValue(IniType.ffw, key, combobox, userId, @default);
 		}
 
 		public static string MandantComboboxValue(this IIniDao iniDao, string combobox, Guid userId)

@@ -149,9 +149,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos.Generics
             if (entities.Count == 0)
                 return entities;
 
-            entities.ForEach(s => Save(s));
-           
-            return entities;
+            return entities.Select(s => Save(s)).Where(s => s != null).ToList();
         }
     }
 }

@@ -89,9 +89,12 @@ namespace com.belterel.dal.BelteRelDAL.Daos.Utils
         {
             var tType = typeof(T);
             Dictionary<PropertyInfo, AttributeContainer> attributes;
-            if (objectMapping.TryGetValue(tType.FullName, out attributes))
+            lock (_lock)
             {
-                return attributes;
+                if (objectMapping.TryGetValue(tType.FullName, out attributes))
+                {
+                    return attributes;
+                }
             }
 
             lock (_lock)

@@ -18,9 +18,12 @@ namespace com.belterel.dal.BelteRelDAL.Daos.Utils
         internal static Type ResolveType(String fullName)
         {
            Type outType;
-            if ( typeHolder.TryGetValue(fullName, out outType))
+            lock (_lockType)
             {
-                return outType;
+                if ( typeHolder.TryGetValue(fullName, out outType))
+                {
+                    return outType;
+                }
             }
             var t = Type.GetType(fullName);
 
@@ -39,9 +42,12 @@ namespace com.belterel.dal.BelteRelDAL.Daos.Utils
             string key = fullName + ":" + method;
 
             MethodInfo outMethod;
-            if (methodHolder.TryGetValue(key, out outMethod))
+            lock (_lockType)
             {
-                return outMethod;
+                if (methodHolder.TryGetValue(key, out outMethod))
+                {
+                    return outMethod;
+                }
             }
 
             var methodInfo = type.GetMethod(method, flags);

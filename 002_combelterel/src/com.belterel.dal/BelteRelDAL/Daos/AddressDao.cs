@@ -153,7 +153,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
             dataObject.Characteristics = new LazyCollection<Characteristic>(() => CharacteristicsDao.GetByEntityId(dataObject.DSN));
             dataObject.ContactType = new LazyProperty<ContactType>(() => GetContactType(dataObject));
             dataObject.AddressDetails = new LazyCollection<Details>(() => AddressDetailsDao.GetByAddressDsn(dataObject.DSN));
-            dataObject.ContactPicture = new LazyProperty<Blob>(() => BlobDao.GetBlobsByLinkDsn(dataObject.DSN).FirstOrDefault());
+            dataObject.ContactPicture = new LazyProperty<Blob>(() => BlobDao.GetBlobsByLinkDsn(dataObject.DSN).FirstOrDefault(b => string.Equals(b.LinkTable, TableName, System.StringComparison.OrdinalIgnoreCase)));
         }
 
         #endregion

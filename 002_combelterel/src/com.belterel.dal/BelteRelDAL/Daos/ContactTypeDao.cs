@@ -70,7 +70,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
 
                 if (filtered.Count > 0)
                 {
-                    entities = base.Save(filtered);
+                    base.Save(filtered);
                 }
             }
             catch (Exception)

@@ -167,7 +167,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
 
 				if (value.Equals(sDefault))
 				{
-					return true;
+					return SetPreferenceValue(type, section + "." + key, userDSN, value, sDefault);
 				}
 				sql = "INSERT INTO INI (Type, Section, [Key], BEN_DSN, TOUCH, Value) VALUES (@Type, @Section, @Key, @Bendsn, @Touch, @Value)";
 				sqlCommand.CommandText = sql;

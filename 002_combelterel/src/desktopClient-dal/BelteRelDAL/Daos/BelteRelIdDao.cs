@@ -60,9 +60,9 @@ namespace com.belterel.dal.BelteRelDAL.Daos
             {
                 var lastSeeked = DataMapper.MapToString(fillDataTable.Rows[0]["Kennung"]);
 
-                if(lastSeeked.StartsWith(pattern.ToUpper() + " "))
+                if(lastSeeked.StartsWith(pattern + " ", StringComparison.OrdinalIgnoreCase))
                 {
-                    lastSeeked = NurZahlen2(lastSeeked, "0");
+                    lastSeeked = NurZahlen2(lastSeeked.Substring(pattern.Length), "0");
                     zahl = int.Parse(lastSeeked);
                     zahl = zahl + 1;
                 }

@@ -27,7 +27,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
             if (fieldType == null)
                 throw new Exception("Didn't find property with that custom mapping name!");
 
-            return new EstateDet();
+            return new EstateDet { FieldTypeDsn = fieldType.FieldTypeDSN, FieldTypeOptionDsn = fieldType.DSN };
         }
     }
 }

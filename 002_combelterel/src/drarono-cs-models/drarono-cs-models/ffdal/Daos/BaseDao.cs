@@ -134,7 +134,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
                 return result;
 
             var aclAndNeuBenDsnSplitBy = aclAndNeuBenDsn.Split('|');
-            return (neuBen: Guid.Parse(aclAndNeuBenDsnSplitBy[0]), acl: aclAndNeuBenDsnSplitBy.Length > 1 ? AccessRights.Cast(aclAndNeuBenDsnSplitBy[1]) : null);
+            return (neuBen: string.IsNullOrEmpty(aclAndNeuBenDsnSplitBy[0]) ? Guid.Empty : Guid.Parse(aclAndNeuBenDsnSplitBy[0]), acl: aclAndNeuBenDsnSplitBy.Length > 1 ? AccessRights.Cast(aclAndNeuBenDsnSplitBy[1]) : null);
         }
 
         /// <summary>
@@ -357,8 +357,8 @@ namespace com.belterel.dal.BelteRelDAL.Daos
 
             
             var columnsNotMapped = columnsFromDataTable.Where(dtColumn => !listOfSqlParams.Any(sParams => string.Equals(sParams.ParameterName, $"@{dtColumn.ColumnName}", StringComparison.OrdinalIgnoreCase)));
-            var columnsnNeedToMap = columnsNotMapped.Where(s => s.DataType == typeof(int) || s.DataType == typeof(byte) || s.DataType == typeof(double));
-            listOfSqlParams.AddRange(columnsnNeedToMap.Select(col => new SqlParameter($"@{col.ColumnName}", 0)));
+            var columnsnNeedToMap = columnsNotMapped.Where(s => s.DataType == typeof(int) || s.DataType == typeof(byte) || s.DataType == typeof(double)).ToList();
+            listOfSqlParams.AddRange(columnsnNeedToMap.Select(col => new SqlParameter($"@{col.ColumnName}", (object) 0)));
 
             var fieldNames = listOfSqlParams.Select(propEntry => $"{propEntry.ParameterName.Replace("@", "")}");
             var columnsNames = fieldNames.Select(propEntry => $"[{propEntry}]");

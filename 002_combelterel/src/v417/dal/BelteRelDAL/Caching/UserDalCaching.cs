@@ -23,7 +23,9 @@ namespace com.belterel.dal.Caching {
         /// <param name="loginName"></param>
         /// <returns></returns>
         public static IDal Get(string loginName) {
-            return dalMapping.FirstOrDefault(s => string.Equals(s.Key.LoginName, loginName, System.StringComparison.InvariantCultureIgnoreCase)).Value;
+            lock(_dicLock) {
+                return dalMapping.FirstOrDefault(s => string.Equals(s.Key.LoginName, loginName, System.StringComparison.InvariantCultureIgnoreCase)).Value;
+            }
         }
 
         /// <summary>

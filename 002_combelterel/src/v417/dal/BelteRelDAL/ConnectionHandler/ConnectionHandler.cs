@@ -126,7 +126,8 @@ namespace com.belterel.dal.ConnectionHandler {
             _pw = pass;
             _database = database;
 
-            return string.Format(@"Data Source={0};User Id={1};Password={2};Initial Catalog={3};", server, user, pass, database);
+            return string.Format(@"Data Source={0};User Id={1};Password={2};Initial Catalog={3};", server, user, pass, database)
+                   + (string.IsNullOrEmpty(app) ? string.Empty : string.Format("Application Name={0};", app.Trim()));
         }
     }
 }

@@ -119,8 +119,10 @@ namespace com.belterel.dal.BelteRelDAL.Daos.FFDb.Manager {
         public IEnumerable<DataColumn> GetColumsnForTable(string tableName) {
             IEnumerable<DataColumn> columns;
 
-            if(_TableColumnCache.ContainsKey(tableName) && _TableColumnCache.TryGetValue(tableName, out columns)) {
-                return columns;
+            lock(_TableColumnCacheLock) {
+                if(_TableColumnCache.ContainsKey(tableName) && _TableColumnCache.TryGetValue(tableName, out columns)) {
+                    return columns;
+                }
             }
 
             var table = GetEmptyTable(tableName);
