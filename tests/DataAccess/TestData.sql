@@ -1,4 +1,4 @@
--- The data access tests' own data: two users, a group, basic settings, a characteristic each and one address.
+-- The data access tests' own data: two users, a group, basic settings, a characteristic each, one address and activities with details.
 INSERT INTO [Version] ([Version]) VALUES (400)
 GO
 INSERT INTO [STD] ([DSN], [LAND], [KENNUNG_AD], [ANREDE], [TITEL]) VALUES ('5d000000-0000-0000-0000-000000000001', 'DEU', 'AD',
@@ -26,4 +26,16 @@ GO
 INSERT INTO [AKTIVITÄTENARTEN] ([DSN], [name], [aktiv], [kalender]) VALUES ('10000100-0000-0362-0011-00001B3B30F6', 'Termin extern', 1, 1)
 GO
 INSERT INTO [AKTIVITÄTENARTEN] ([DSN], [name], [aktiv], [kalender]) VALUES ('10000100-0000-0352-0011-00001B3B30F6', 'Termin intern', 1, 1)
+GO
+INSERT INTO [FLDART] ([DSN], [Kürzel], [AKTIV], [Typ], [AKT], [SORTIERUNG]) VALUES ('f1000000-0000-0000-0000-000000000001', 'Raum', 1, 0, 1, '1')
+GO
+INSERT INTO [AKT] ([DSN], [Subject], [NEU_BEN_DSN], [Acl]) VALUES ('a0000000-0000-0000-0000-00000000000a', 'Planung Anna', 'b0000000-0000-0000-0000-00000000000a', 'U{B0000000-0000-0000-0000-00000000000A}X')
+GO
+INSERT INTO [AKT] ([DSN], [Subject], [NEU_BEN_DSN]) VALUES ('a0000000-0000-0000-0000-00000000000b', 'Planung Ben', 'b0000000-0000-0000-0000-00000000000b')
+GO
+INSERT INTO [AKT] ([DSN], [Subject]) VALUES ('a0000000-0000-0000-0000-000000000001', 'Planung ohne Besitzer')
+GO
+INSERT INTO [AKTDET] ([DSN], [AKT_DSN], [Eingabe], [Fldart_Dsn]) VALUES ('ad100000-0000-0000-0000-00000000000a', 'a0000000-0000-0000-0000-00000000000a', 'Raum 1', 'f1000000-0000-0000-0000-000000000001')
+GO
+INSERT INTO [AKTDET] ([DSN], [AKT_DSN], [Eingabe], [Fldart_Dsn]) VALUES ('ad100000-0000-0000-0000-000000000001', 'a0000000-0000-0000-0000-000000000001', 'Raum 2', 'f1000000-0000-0000-0000-000000000001')
 GO

@@ -259,7 +259,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos {
                 var mainRow =
                     tableMainEntities.Select(string.Format("DSN = '{0}'", entDsn)).FirstOrDefault();
                 if (mainRow == null) throw new Exception($"cant synchronize dets - main entity does not exists - {MainTableColumn}-> {entDsn}");
-                foreach (var tDaDetModel in entities) {
+                foreach (var tDaDetModel in entities.Where(s => s.MainTableDsn == entDsn)) {
                     var detailRow =
                         table.Select(string.Format("DSN = '{0}'", tDaDetModel.DSN)).FirstOrDefault();
 
@@ -539,7 +539,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos {
             foreach (var detailsModel in entities) {
                 if (!IsAclOff) {
                     var mainValues = GetMainEntityValues(detailsModel.MainTableDsn);
-                    if (mainValues != null && CheckAClWrite(mainValues.Item1, new Guid(mainValues.Item2)) && detailsModel.DSN != Guid.Empty) {
+                    if (mainValues != null && CheckAClWrite(mainValues.Item1, DataMapper.MapToGuid(mainValues.Item2)) && detailsModel.DSN != Guid.Empty) {
                         if (cDet > 0) sb.Append(" ,");
                         sb.Append("@DSN" + cDet);
                         cDet++;
@@ -593,7 +593,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos {
                 if (string.IsNullOrEmpty(entity.Value)) entity.Value = DoubleExtension.ToFormattedString(from, format);
                 else if (from == 0) {
                     double valueDbl;
-                    Match match = Regex.Match(entity.Value, @"(\d+.\d*)|(\d*.\d+)|(\d+)");
+                    Match match = Regex.Match(entity.Value, @"(\d+[.,]\d*)|(\d*[.,]\d+)|(\d+)");
                     if (match.Success && double.TryParse(match.Captures[0].Value, out valueDbl)) {
                         entity.FromNumber = valueDbl;
                         entity.ToNumber   = valueDbl;

@@ -21,7 +21,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
                                         ,x.TOUCH_ART
                                         ,x.TOUCH
                                         ,x.HAUPT_FLDART as Property
-                                        ,CAST(x.WERT as varchar(max)) as Value
+                                        ,CAST(x.WERT as nvarchar(max)) as Value
                                         ,NULL as FIELDDSN
                                         ,NULL as MKM_DSN
                                         ,NULL as DET_DSN
@@ -41,7 +41,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
                                         ,x.TOUCH_ART
                                         ,x.TOUCH
                                         ,NULL as Property
-                                        ,CAST(x.WERT as varchar(max)) as Value
+                                        ,CAST(x.WERT as nvarchar(max)) as Value
                                         ,x.DET_FLDART_DSN as FIELDDSN
                                         ,NULL as MKM_DSN
                                         ,DET_DSN as DET_DSN
@@ -61,7 +61,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
 	                                    ,x.TOUCH_ART
 	                                    ,x.TOUCH
 	                                    ,NULL as Property
-	                                    ,CAST(x.WERT as varchar(max)) as Value
+	                                    ,CAST(x.WERT as nvarchar(max)) as Value
 	                                    ,NULL as FIELDDSN
 	                                    ,x.MKM_DSN as MKM_DSN
                                         ,NULL as DET_DSN
@@ -440,20 +440,25 @@ namespace com.belterel.dal.BelteRelDAL.Daos
 
             SqlConnection conn = new SqlConnection(DataManager.ConnectionString);
             SqlCommand command = new SqlCommand(sqlX_HISTORY, conn);
-            conn.Open();
-            command.ExecuteNonQuery();
-            command = new SqlCommand(sqlDropX_HISTORY, conn);
-            command.ExecuteNonQuery();
-            command = new SqlCommand(sqlX_HISTORY_DET, conn);
-            command.ExecuteNonQuery();
-            command = new SqlCommand(sqlDropX_HISTORY_DET, conn);
-            command.ExecuteNonQuery();
-            command = new SqlCommand(sqlX_HISTORY_MKM, conn);
-            command.ExecuteNonQuery();
-            command = new SqlCommand(sqlDropX_HISTORY_MKM, conn);
-            command.ExecuteNonQuery();
-
-            conn.Close();
+            try
+            {
+                conn.Open();
+                command.ExecuteNonQuery();
+                command = new SqlCommand(sqlDropX_HISTORY, conn);
+                command.ExecuteNonQuery();
+                command = new SqlCommand(sqlX_HISTORY_DET, conn);
+                command.ExecuteNonQuery();
+                command = new SqlCommand(sqlDropX_HISTORY_DET, conn);
+                command.ExecuteNonQuery();
+                command = new SqlCommand(sqlX_HISTORY_MKM, conn);
+                command.ExecuteNonQuery();
+                command = new SqlCommand(sqlDropX_HISTORY_MKM, conn);
+                command.ExecuteNonQuery();
+            }
+            finally
+            {
+                conn.Close();
+            }
         }
 
         private bool TableExists(string name)
@@ -535,38 +540,32 @@ namespace com.belterel.dal.BelteRelDAL.Daos
 		private bool Exists(string table, Guid dsn)
         {
 	        bool isAclOff = IsAclOff;
-            bool Visible = true;
-            Detail det = null;
+            bool Visible = false;
             switch (table)
             {
                 case "AKTDET":
-                    det = ActivityDetailsDao.GetById(dsn);
+                    Visible = ((BaseDao<ActivityDet>)ActivityDetailsDao).Exists(dsn);
                     break;
                 case "OBJDET":
-                    det = EstateDetailsDao.GetById(dsn);
+                    Visible = ((BaseDao<EstateDet>)EstateDetailsDao).Exists(dsn);
                     break;
                 case "ANFDET":
-                    det = InquiryDetailsDao.GetById(dsn);
+                    Visible = ((BaseDao<InquiryDet>)InquiryDetailsDao).Exists(dsn);
                     break;
                 case "DETAILSDET":
-                    det = AddressDetailsDao.GetById(dsn);
+                    Visible = ((BaseDao<DetailsDet>)AddressDetailsDao).Exists(dsn);
                     break;
                 case "PROJEKTEDET":
-                    det = ProjectDetailsDao.GetById(dsn);
+                    Visible = ((BaseDao<ProjectDet>)ProjectDetailsDao).Exists(dsn);
                     break;
                 case "AKTENDET":
-                    det = DocumentDetailsDao.GetById(dsn);
+                    Visible = ((BaseDao<DocumentDet>)DocumentDetailsDao).Exists(dsn);
                     break;
                 case "VERTRÄGEDET":
-                    det = ContractDetailsDao.GetById(dsn);
+                    Visible = ((BaseDao<ContractDet>)ContractDetailsDao).Exists(dsn);
                     break;
                 default:
                     break;
-            }
-
-            if (det == null)
-            {
-                Visible = false;
             }
 
             return Visible;

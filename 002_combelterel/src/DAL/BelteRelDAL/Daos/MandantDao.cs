@@ -45,19 +45,12 @@ namespace com.belterel.dal.BelteRelDAL.Daos
         /// <returns>True if the mandant is installed in the db.</returns>
         public bool IsInstalled()
         {
-            try
-            {
-                var command = new SqlCommand("IF OBJECT_ID (N'X_COMBO_REC', N'U') IS NOT NULL SELECT 1 AS Result ELSE SELECT 0 AS Result;");
-                var result = DataManager.FillDataTable(command);
+            var command = new SqlCommand("IF OBJECT_ID (N'X_COMBO_REC', N'U') IS NOT NULL SELECT 1 AS Result ELSE SELECT 0 AS Result;");
+            var result = DataManager.FillDataTable(command);
 
-                if (result.Rows.Count > 0)
-                {
-                    return DataMapper.MapToBool(result.Rows[0]["Result"]);
-                }
-            }
-            catch
+            if (result.Rows.Count > 0)
             {
-                return false;
+                return DataMapper.MapToBool(result.Rows[0]["Result"]);
             }
 
             return false;
@@ -138,7 +131,8 @@ namespace com.belterel.dal.BelteRelDAL.Daos
             }
             catch
             {
-                return _mandant;
+                _mandant = null;
+                throw;
             }
 
             return _mandant;
@@ -318,7 +312,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
 
                     if (DataManager.ExecuteNonQuery(komm) == 0)
                     {
-                        InsertTheme(theme.Value);
+                        InsertTheme(theme.Key, theme.Value);
                     }
                 }
 
@@ -338,7 +332,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
 
                     if (DataManager.ExecuteNonQuery(komm) == 0)
                     {
-                        InsertEntry(temp[0], entry.Value);
+                        InsertEntry(temp[1], temp[0], entry.Value);
                     }
                 }
 
@@ -358,7 +352,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
 
                     if (DataManager.ExecuteNonQuery(k) == 0)
                     {
-                        InsertField(temp[0], field.Value);
+                        InsertField(temp[1], temp[0], field.Value);
                     }
                 }
 
@@ -385,8 +379,9 @@ namespace com.belterel.dal.BelteRelDAL.Daos
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                throw new Exception("ERROR WHILE SAVING: " + ex.Message, ex);
             }
         }
 
@@ -399,7 +394,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
            ,[DSN_X_ComboFeld]                                             
            ,[ComboFeldWert])                                              
      VALUES                                                               
-           ((Select MAX(DSN) + 1 from [dbo].[X_ComboFeldWert])            
+           ((Select ISNULL(MAX(DSN), 0) + 1 from [dbo].[X_ComboFeldWert] WITH (UPDLOCK, HOLDLOCK))            
 		   ,@ENTRYDSN                                                     
            ,@FIELDDSN                                                     
            ,@VAL)");
@@ -413,7 +408,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
             DataManager.ExecuteNonQuery(command);
         }
 
-        private void InsertField(string themeDsn, string value)
+        private void InsertField(string dsn, string themeDsn, string value)
         {
             SqlCommand command = new SqlCommand(@""
             + @"INSERT INTO [dbo].[X_ComboFeld]                                   
@@ -421,7 +416,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
 		   ,[DSN_X_Combo]                                          
            ,[ComboFeld])                                           
      VALUES                                                               
-           ((Select MAX(DSN) + 1 from [dbo].[X_ComboFeld])            
+           (@DSN            
 		   ,@THEMEDSN                                                     
            ,@VAL)");
 
@@ -429,10 +424,12 @@ namespace com.belterel.dal.BelteRelDAL.Daos
             command.Parameters["VAL"].Value = DataMapper.MapToString(value);
             command.Parameters.Add("THEMEDSN", System.Data.SqlDbType.Int);
             command.Parameters["THEMEDSN"].Value = DataMapper.MapToString(themeDsn);
+            command.Parameters.Add("DSN", System.Data.SqlDbType.Int);
+            command.Parameters["DSN"].Value = DataMapper.MapToString(dsn);
             DataManager.ExecuteNonQuery(command);
         }
 
-        private void InsertEntry(string themeDsn, string value)
+        private void InsertEntry(string dsn, string themeDsn, string value)
         {
             SqlCommand command = new SqlCommand(@""
             + @"INSERT INTO [dbo].[X_ComboEintrag]                                   
@@ -440,7 +437,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
 		   ,[DSN_X_Combo]                                          
            ,[ComboEintrag])                                           
      VALUES                                                               
-           ((Select MAX(DSN) + 1 from [dbo].[X_ComboEintrag])            
+           (@DSN            
 		   ,@THEMEDSN                                                     
            ,@VAL)");
 
@@ -448,21 +445,25 @@ namespace com.belterel.dal.BelteRelDAL.Daos
             command.Parameters["VAL"].Value = DataMapper.MapToString(value);
             command.Parameters.Add("THEMEDSN", System.Data.SqlDbType.Int);
             command.Parameters["THEMEDSN"].Value = DataMapper.MapToString(themeDsn);
+            command.Parameters.Add("DSN", System.Data.SqlDbType.Int);
+            command.Parameters["DSN"].Value = DataMapper.MapToString(dsn);
             DataManager.ExecuteNonQuery(command);
         }
 
-        private void InsertTheme(string value)
+        private void InsertTheme(string dsn, string value)
         {
             SqlCommand command = new SqlCommand(@""
             + @"INSERT INTO [dbo].[X_Combo]                                   
             (DSN                                                           
 		   ,[ComboName])                                        
      VALUES                                                               
-           ((Select MAX(DSN) + 1 from [dbo].[X_Combo])            
+           (@DSN            
            ,@VAL)");
 
             command.Parameters.Add("VAL", System.Data.SqlDbType.VarChar);
             command.Parameters["VAL"].Value = DataMapper.MapToString(value);
+            command.Parameters.Add("DSN", System.Data.SqlDbType.Int);
+            command.Parameters["DSN"].Value = DataMapper.MapToString(dsn);
             DataManager.ExecuteNonQuery(command);
         }
     }
