@@ -20,7 +20,8 @@ namespace MobileSyncService.Tests
         /// <summary>
         /// PreMailer (the CSS tests) registers the code pages encoding provider for the whole process, after which Mono's
         /// HttpListener, which the Baikal and company service stand-ins use in this process, fails to set up its URI
-        /// builder: set it up before any test runs.
+        /// builder: set it up before any test runs. That provider also asks Windows for the system code page, which Mono
+        /// lacks, so <c>Encoding.GetEncoding(0)</c> (the INI reader) is answered first with Mono's default.
         /// </summary>
         [ModuleInitializer]
         internal static void Run()
@@ -28,6 +29,14 @@ namespace MobileSyncService.Tests
             var builder = typeof(System.Net.HttpListener).Assembly.GetType("System.Net.HttpListenerRequestUriBuilder");
             if (builder != null)
                 RuntimeHelpers.RunClassConstructor(builder.TypeHandle);
+            System.Text.Encoding.RegisterProvider(new SystemCodePage());
+        }
+
+        private sealed class SystemCodePage : System.Text.EncodingProvider
+        {
+            public override System.Text.Encoding GetEncoding(int codepage) => codepage == 0 ? System.Text.Encoding.Default : null;
+
+            public override System.Text.Encoding GetEncoding(string name) => null;
         }
     }
 }

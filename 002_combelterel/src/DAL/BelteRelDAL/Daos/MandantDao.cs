@@ -45,12 +45,19 @@ namespace com.belterel.dal.BelteRelDAL.Daos
         /// <returns>True if the mandant is installed in the db.</returns>
         public bool IsInstalled()
         {
-            var command = new SqlCommand("IF OBJECT_ID (N'X_COMBO_REC', N'U') IS NOT NULL SELECT 1 AS Result ELSE SELECT 0 AS Result;");
-            var result = DataManager.FillDataTable(command);
-
-            if (result.Rows.Count > 0)
+            try
             {
-                return DataMapper.MapToBool(result.Rows[0]["Result"]);
+                var command = new SqlCommand("IF OBJECT_ID (N'X_COMBO_REC', N'U') IS NOT NULL SELECT 1 AS Result ELSE SELECT 0 AS Result;");
+                var result = DataManager.FillDataTable(command);
+
+                if (result.Rows.Count > 0)
+                {
+                    return DataMapper.MapToBool(result.Rows[0]["Result"]);
+                }
+            }
+            catch
+            {
+                throw;
             }
 
             return false;
