@@ -39,5 +39,20 @@ namespace MobileSyncService.Tests.Models
             Assert.Equal(AclAccessType.Write, rights.EverybodyAccessType);
             Assert.Empty(rights.Rights);
         }
+
+        [Fact]
+        public void AddedUserRightsKeepEverybodysReadAndADuplicateUserKeepsOneEntry()
+        {
+            var user = UserDsn.ToString().ToUpper();
+            var rights = AccessRights.Cast("G{1}R");
+
+            rights += $"U{{{user}}}X";
+            Assert.Equal(AclAccessType.Read, rights.EverybodyAccessType);
+            Assert.Equal($"G{{1}}R,U{{{user}}}X", rights.ToString());
+
+            var twice = AccessRights.Cast($"U{{{user}}}R,U{{{user}}}X");
+            Assert.Equal($"U{{{user}}}X", twice.ToString());
+            Assert.Single(twice.Rights);
+        }
     }
 }

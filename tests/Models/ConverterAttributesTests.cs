@@ -96,5 +96,19 @@ namespace MobileSyncService.Tests.Models
             Assert.Equal("AD 17", generate.Do(new Address(), null, () => "AD 17"));
             Assert.Equal("AD 3", generate.Do(new Address {BelteRelID = "AD 3"}, null, () => "AD 17"));
         }
+
+        [Fact]
+        public void ColumnsWithASingleHeaderOrPlainNamesAreReadBack()
+        {
+            var headers = new HeaderConverterAttribute();
+            Assert.Equal(new List<(string, string)> {("X-Mailer", "BELTEREL")}, headers.ToModel("X-Mailer: BELTEREL"));
+
+            var mailList = (List<MailField>) new MailFieldsConverterAttribute().ToModel("\"Anna A\" <a@example.org>; Bob Berg <b@example.org>");
+            Assert.Equal("Bob Berg", mailList[1].Name);
+            Assert.Equal("b@example.org", mailList[1].Email);
+
+            var bare = new MailFieldConverterAttribute();
+            Assert.Equal("c@example.org", bare.ToDB(bare.ToModel("<c@example.org>")));
+        }
     }
 }

@@ -39,5 +39,16 @@ namespace MobileSyncService.Tests.Models
             Assert.Equal("030 123 456", converter.ToDB(fax));
             Assert.Null(converter.ToModel("  "));
         }
+
+        [Fact]
+        public void TextDirectlyAfterTheNumberBecomesItsDescription()
+        {
+            FFPhoneNumbers.Country = "DE";
+
+            var entry = FFPhoneNumbers.BuildPhoneEntry("+49 30 1234567privat");
+            Assert.Equal("+49(30)", entry.CityCode);
+            Assert.Equal("1234567", entry.Number);
+            Assert.Equal("privat", entry.Description);
+        }
     }
 }

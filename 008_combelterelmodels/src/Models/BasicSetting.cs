@@ -312,7 +312,6 @@ namespace com.belterel.models
         [Column("smtp_login")]
         [MaxLength(250)]
         public string smtp_login { get; set; }
-        [DataMember]
         [Column("smtp_password")]
         [MaxLength(250)]
         public string smtp_password { get; set; }

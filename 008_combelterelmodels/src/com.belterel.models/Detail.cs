@@ -139,6 +139,8 @@ namespace com.belterel.models.Base
         public void SetValue(DateTime value)
         {
             Value = value.ToShortDateString();
+            FromNumber = value.ToOADate();
+            ToNumber = value.ToOADate();
         }
 
         public void SetValue(Int32 value, Int32 toValue)

@@ -43,9 +43,12 @@ namespace com.belterel.models.Helper
             var postalSalutation = salutationEntry.StandardOpening;
 
             var titel1 = "";
-            if (address.Titel.Count > 0 && !postalSalutation.Contains("TITEL"))
+            if (address.Titel.Count > 0)
             {
-                postalSalutation = postalSalutation.Replace("{NACHNAME}", "{TITEL}{NACHNAME}");
+                if (!postalSalutation.Contains("TITEL"))
+                {
+                    postalSalutation = postalSalutation.Replace("{NACHNAME}", "{TITEL}{NACHNAME}");
+                }
                 foreach (var dr in address.Titel)
                 {
                     titel1 += dr + " ";
@@ -53,7 +56,7 @@ namespace com.belterel.models.Helper
             }
 
             var titel2 = "";
-            if (address.Titel2.Count > 0 && !postalSalutation.Contains("TITEL"))
+            if (address.Titel2.Count > 0)
             {
                 foreach (var dr in address.Titel2)
                 {

@@ -107,6 +107,8 @@ namespace com.belterel.models
                 else
                 {
                     fileName = fileInfo.Name;
+                    this.FileData.Value = buffer;
+                    this.FileSize = buffer.Length;
                 }
                 lastWriteTime = fileInfo.LastWriteTime;
             }
@@ -119,6 +121,7 @@ namespace com.belterel.models
             : this(blobType, linkDsn, linkTable, isMailAttachment)
         {
             this.FileName = fileName;
+            this.FileDate = lastWriteTime;
             if (blobType == AttachmentType.BlobAttachmentLink)
             {
                 this.FileSize = 0;
@@ -130,8 +133,6 @@ namespace com.belterel.models
                 this.FileData.Value = content;
                 this.FileSize = content.Length;
             }
-
-            this.FileDate = lastWriteTime;
         }
 
         public static bool IsSameFile(Blob baseBlob, Blob newBlob)

@@ -24,7 +24,7 @@ namespace com.belterel.models.attributes
                 return result;
 
             var valueStr = value.ToString();
-            if (!string.IsNullOrEmpty(valueStr) && valueStr.Contains(Environment.NewLine))
+            if (!string.IsNullOrEmpty(valueStr))
             {
                 return
                     valueStr.Split(new[] {Environment.NewLine}, StringSplitOptions.None)

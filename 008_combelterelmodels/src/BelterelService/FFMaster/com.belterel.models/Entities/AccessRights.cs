@@ -92,7 +92,10 @@ namespace com.belterel.models
             {
                 return value;
             }
-            SetEveryBodyIfExist(value, aclString);
+            if (aclString.Contains(AllWriteACL) || aclString.Contains(AllReadACL))
+            {
+                SetEveryBodyIfExist(value, aclString);
+            }
             ConvertToAccessRight(aclString).ForEach((d) => { value += d; });
             return value;
         }
@@ -182,8 +185,8 @@ namespace com.belterel.models
                 retVal += AllReadACL + ",";
             }
 
-            var rightsToRemove = Rights.GroupBy(s => s.DSN).Where(s => s.Skip(1).Any()).Select(s => s.FirstOrDefault());
-            Rights.RemoveAll(right => rightsToRemove.Any(delRight => right.DSN == delRight.DSN));
+            var rightsToRemove = Rights.GroupBy(s => s.DSN).Where(s => s.Skip(1).Any()).Select(s => s.FirstOrDefault()).ToList();
+            Rights.RemoveAll(right => rightsToRemove.Contains(right));
             retVal += string.Join(",", Rights.Select(right => $"{right}"));
             if (retVal.Length > 0)
                 retVal = retVal.TrimEnd(',');

@@ -76,10 +76,12 @@ namespace com.belterel.models
             }
             set
             {
-                if (!Givennames.Contains(value))
+                if (Givennames.Count > 0)
                 {
-                    Givennames.Insert(0, value);
+                    Givennames.RemoveAt(0);
                 }
+                Givennames.Remove(value);
+                Givennames.Insert(0, value);
             }
         }
 
@@ -102,10 +104,12 @@ namespace com.belterel.models
             }
             set
             {
-                if (!Givennames2.Contains(value))
+                if (Givennames2.Count > 0)
                 {
-                    Givennames2.Insert(0, value);
+                    Givennames2.RemoveAt(0);
                 }
+                Givennames2.Remove(value);
+                Givennames2.Insert(0, value);
             }
         }
 

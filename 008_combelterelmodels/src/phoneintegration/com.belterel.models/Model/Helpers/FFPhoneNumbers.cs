@@ -256,7 +256,8 @@ namespace com.belterel.models.Helper
                         string chr = c.ToString();
                         if (chr != " " && chr != "�" && chr != "(" && chr != ")" && chr != "/" && chr != @"\" && chr != "-" && chr != "+")
                         {
-                            number = PhoneNumberUtil.NormalizeDigitsOnly(number.Substring(0, i - 1));
+                            if (i == 0) break; //Text vor der Nummer: die ganze Angabe parsen
+                            number = PhoneNumberUtil.NormalizeDigitsOnly(number.Substring(0, i));
                             return RemoveCountryCodeFromNumber(number, countryCode); ;
                         }
                     }

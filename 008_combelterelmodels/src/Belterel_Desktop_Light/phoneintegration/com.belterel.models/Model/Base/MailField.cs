@@ -24,10 +24,11 @@ namespace com.belterel.models.SubModels
 
         private void CleanupAndConstruct(string mailAddress)
         {
-            string email = mailAddress.Trim();
+            mailAddress = mailAddress.Trim();
+            string email = CleanUpEMailAddress(mailAddress);
             string name = null;
 
-            int lastSpace = email.LastIndexOf(' ');
+            int lastSpace = mailAddress.LastIndexOf(' ');
             if (lastSpace >= 0)
             {
                 email = CleanUpEMailAddress(mailAddress.Substring(lastSpace + 1).Trim());
