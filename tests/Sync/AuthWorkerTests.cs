@@ -30,5 +30,16 @@ namespace MobileSyncService.Tests.Sync
             }
             File.Delete(data);
         }
+
+        [Fact]
+        public void ASyncStartedAfterAStopRunsItsJobs()
+        {
+            using (var env = new SyncEnvironment())
+            {
+                env.Worker.StopSync();
+                env.Pass();
+                Assert.Equal(2, env.Baikal.Resources("anna", "addressbooks").Count);
+            }
+        }
     }
 }

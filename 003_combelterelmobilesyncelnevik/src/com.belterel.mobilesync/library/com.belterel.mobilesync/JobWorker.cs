@@ -168,6 +168,10 @@ namespace com.belterel.mobilesync
             }
 
             CalculateWorkerCount();
+            if (cancelToken.IsCancellationRequested && !IsWorking)
+            {
+                cancelToken = new CancellationTokenSource();
+            }
             Worker.RunWorkerAsync();
             return true;
         }
