@@ -1,13 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SqlClient;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
 using System.Linq;
 using CardDav.Response;
 using com.belterel.mobilesync.artifacts.Models;
 using com.belterel.mobilesync.Converter;
 using com.belterel.mobilesync.elnevik;
 using com.belterel.models;
+using com.belterel.models.Helper;
 using Ical.Net;
 using Ical.Net.Serialization.iCalendar.Serializers;
+using Thought.vCards;
 using Xunit;
 
 namespace MobileSyncService.Tests.Sync
@@ -67,7 +73,7 @@ namespace MobileSyncService.Tests.Sync
             Assert.Equal("Bäckerei Korn", back.Company);
             Assert.Equal("Hauptstraße 1", back.Street);
             Assert.Equal("karl@korn.example", back.Email);
-            Assert.Equal("Stammkunde, liefert  50,- Ware", back.Note);
+            Assert.Equal("Stammkunde, liefert  EUR  50,- Ware", back.Note);
             Assert.Contains(back.PhoneNumbers.Values, p => new string((p.CityCode + p.Number).Where(char.IsDigit).ToArray()) == "49301234567");
         }
 
@@ -113,6 +119,90 @@ namespace MobileSyncService.Tests.Sync
             Assert.Equal(start, back.ActivityDateFrom);
             Assert.Equal(start.AddHours(1), back.ActivityDateTo);
             Assert.Equal("Angebot mitbringen", back.Note);
+            Assert.Equal(start.AddMinutes(-15), back.Reminder);
+        }
+
+        [Fact]
+        public void AReminderSetInTheCrmLaterReachesTheEventThatHadNone()
+        {
+            var elneVik = new ElneVik(_backends.Job, "anna");
+            var client = _backends.Client("anna");
+            var start = DateTime.Today.AddDays(4).AddHours(10);
+            var activity = elneVik.Dal.Activity.NewEntity(Guid.Parse("10000100-0000-0362-0011-00001B3B30F6"));
+            activity.Subject = "Rückruf Lind";
+            activity.ActivityDateFrom = start;
+            activity.ActivityDateTo = start.AddHours(1);
+            var calendar = new AppointmentConverter().ConvertToRightItem(new AppointmentSyncModel {LeftEntity = {Value = activity}}, client, elneVik);
+            Assert.Empty(calendar.Events.Single().Alarms);
+            var put = client.AddICal(new CalendarSerializer().SerializeToString(calendar), "lind.ics");
+
+            activity.Reminder = start.AddMinutes(-10);
+            var model = new AppointmentSyncModel
+            {
+                LeftEntity = {Value = activity}, RightItemId = "lind.ics",
+                DavElement = new DavElement {DavName = "lind.ics", Etag = put["etag"], Modified = DateTime.UtcNow, Status = System.Net.HttpStatusCode.OK}
+            };
+            var updated = new AppointmentConverter().ConvertToRightItem(model, client, elneVik);
+
+            Assert.NotNull(updated);
+            Assert.Equal(TimeSpan.FromMinutes(-10), updated.Events.Single().Alarms.Single().Trigger.Duration);
+        }
+
+        private static AddressSyncModel EditedOnThePhone(Address stored) =>
+            new AddressSyncModel(stored) {RightItemId = "edited.vcf", DavElement = new DavElement {DavName = "edited.vcf", Modified = DateTime.UtcNow}};
+
+        private static string Digits(PhoneEntry phone) => new string((phone.CityCode + phone.Number).Where(char.IsDigit).ToArray());
+
+        [Fact]
+        public void AGivenNameAPhotoOrARemovedEmailChangedOnThePhoneReachesTheStoredAddress()
+        {
+            var elneVik = new ElneVik(_backends.Job, "anna");
+            var client = _backends.Client("anna");
+            var korn = elneVik.Dal.Address.GetById(Korn);
+            korn.FaxNumber = FFPhoneNumbers.BuildPhoneEntry("+49 30 1234568");
+            var card = new AdConverter().ConvertToRightItem(new AddressSyncModel(korn), client, elneVik.Dal);
+            card.GivenName = "Karla";
+            var renamed = new AdConverter().ConvertToLeftItem(EditedOnThePhone(korn), client, elneVik, card);
+            Assert.NotNull(renamed);
+            Assert.Equal("Karla", renamed.FirstName);
+
+            korn = elneVik.Dal.Address.GetById(Korn);
+            korn.FaxNumber = FFPhoneNumbers.BuildPhoneEntry("+49 30 1234568");
+            card = new AdConverter().ConvertToRightItem(new AddressSyncModel(korn), client, elneVik.Dal);
+            using (var picture = new Bitmap(2, 2))
+            using (var png = new MemoryStream())
+            {
+                picture.Save(png, ImageFormat.Png);
+                card.Photos.Add(new vCardPhoto(png.ToArray()));
+            }
+            var withPhoto = new AdConverter().ConvertToLeftItem(EditedOnThePhone(korn), client, elneVik, card);
+            Assert.NotNull(withPhoto?.ContactPicture.Value);
+
+            korn = elneVik.Dal.Address.GetById(Korn);
+            korn.AdditionalEmail = new List<string> {"laden@korn.example", "privat@korn.example"};
+            card = new AdConverter().ConvertToRightItem(new AddressSyncModel(korn), client, elneVik.Dal);
+            card.EmailAddresses.Remove(card.EmailAddresses.Single(e => e.Address == "privat@korn.example"));
+            var withoutPrivate = new AdConverter().ConvertToLeftItem(EditedOnThePhone(korn), client, elneVik, card);
+            Assert.Equal(new[] {"laden@korn.example"}, withoutPrivate.AdditionalEmail);
+        }
+
+        [Fact]
+        public void PhoneNumbersKeepTheirSlotAndUntypedOnesFillTheFreeSlots()
+        {
+            var elneVik = new ElneVik(_backends.Job, "anna");
+            var client = _backends.Client("anna");
+            var korn = elneVik.Dal.Address.GetById(Korn);
+            korn.PhoneNumbers.AddPhoneNumber("+49 30 7654321", com.belterel.models.Enums.PhoneType.Home);
+            var card = new AdConverter().ConvertToRightItem(new AddressSyncModel(korn), client, elneVik.Dal);
+            card.Phones.Add(new vCardPhone("+49 341 111111", vCardPhoneTypes.Default));
+            card.Phones.Add(new vCardPhone("+49 341 222222", vCardPhoneTypes.Default));
+
+            var back = new AdConverter().ConvertToLeftItem(EditedOnThePhone(korn), client, elneVik, card);
+
+            Assert.Equal("49307654321", Digits(back.PhoneNumbers[(int) com.belterel.models.Enums.PhoneType.Home]));
+            Assert.Single(back.PhoneNumbers.Values, p => Digits(p) == "49307654321");
+            Assert.Contains(back.PhoneNumbers.Values, p => Digits(p) == "49341111111");
+            Assert.Contains(back.PhoneNumbers.Values, p => Digits(p) == "49341222222");
         }
     }
 }

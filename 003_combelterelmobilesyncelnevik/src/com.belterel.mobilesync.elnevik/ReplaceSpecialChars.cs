@@ -79,7 +79,7 @@ namespace com.belterel.mobilesync.Converter
 
 			if (regex.IsMatch(value))
 			{
-				value = ReplaceToBaikal(value);
+				value = ReplaceToFF(value);
 				value = regex.Replace(value, String.Empty);
 				Logger.Info("removing unicode chars from note field");
 			}

@@ -149,6 +149,8 @@ namespace com.belterel.mobilesync.Converter
             if (card.EmailAddresses.Count > 0)
             {
                 ad.Email = "";
+                //the card carries the first four additional addresses: those left out of it were removed
+                tempMails.RemoveRange(0, Math.Min(4, tempMails.Count));
                 foreach (vCardEmailAddress emailaddr in card.EmailAddresses)
                 {
                     if (!string.IsNullOrEmpty(emailaddr.Address))
@@ -179,7 +181,9 @@ namespace com.belterel.mobilesync.Converter
                         "Company","Salutation","Surname", "Website", "Email", "AdditionalEmail","PhoneNumbers", "FaxNumber"
                     };
                 //Check for updated modified datetime and set modified if one of the address relevanten properties has changed.
-                if (CompareAndCopyWhenChanged(ad, oldAddress, elneVik.Dal, attributeNames))
+                if (CompareAndCopyWhenChanged(ad, oldAddress, elneVik.Dal, attributeNames)
+                    || string.Join(" ", ad.Titel.Concat(ad.Givennames)) != string.Join(" ", oldAddress.Titel.Concat(oldAddress.Givennames))
+                    || !(ad.ContactPicture.Value?.FileData.Value ?? new byte[0]).SequenceEqual(oldAddress.ContactPicture.Value?.FileData.Value ?? new byte[0]))
                 {
                     var val = oldAddress;
                     elneVik.Dal.Address.GetTitelList().SetTitlesAndGivenNames(val, ad.Name);
@@ -342,13 +346,13 @@ namespace com.belterel.mobilesync.Converter
                                 myclone.Phones.Add(new vCardPhone(entry.Value.FormatedNumber.Trim(), vCardPhoneTypes.Work));
                                 break;
                             case 1:
-                                myclone.Phones.Add(new vCardPhone(entry.Value.FormatedNumber.Trim(), vCardPhoneTypes.MessagingService));
+                                myclone.Phones.Add(new vCardPhone(entry.Value.FormatedNumber.Trim(), vCardPhoneTypes.Home));
                                 break;
                             case 2:
                                 myclone.Phones.Add(new vCardPhone(entry.Value.FormatedNumber.Trim(), vCardPhoneTypes.Cellular));
                                 break;
                             case 3:
-                                myclone.Phones.Add(new vCardPhone(entry.Value.FormatedNumber.Trim(), vCardPhoneTypes.Home));
+                                myclone.Phones.Add(new vCardPhone(entry.Value.FormatedNumber.Trim(), vCardPhoneTypes.MessagingService));
                                 break;
                             case 4:
                                 myclone.Phones.Add(new vCardPhone(entry.Value.FormatedNumber.Trim(), vCardPhoneTypes.BBS));
@@ -592,10 +596,14 @@ namespace com.belterel.mobilesync.Converter
             Bitmap myPics = card.Photos[0].GetBitmap();
             ImageConverter converter1 = new ImageConverter();
 
-            var img = Image.FromStream(new System.IO.MemoryStream((byte[])converter1.ConvertTo(myPics, typeof(byte[]))), true, true);
+            var stream = new System.IO.MemoryStream((byte[])converter1.ConvertTo(myPics, typeof(byte[])));
+            var img = Image.FromStream(stream, true, true);
 
             ImageConverter converter = new ImageConverter();
             var bytes = (byte[])converter.ConvertTo(img, typeof(byte[]));
+            img.Dispose();
+            stream.Dispose();
+            myPics.Dispose();
             var Blob = Dal.Blob.NewEntity();
             Blob.FileType = models.Enums.AttachmentType.ContactPicture;
             Blob.LinkDsn = ad.DSN;
@@ -654,7 +662,9 @@ namespace com.belterel.mobilesync.Converter
                 return vCardPhoneTypes.Car;
             if (tmpString.Contains("VOICE"))
                 return vCardPhoneTypes.Voice;
-            return vCardPhoneTypes.Pager;
+            if (tmpString.Contains("PAGER"))
+                return vCardPhoneTypes.Pager;
+            return vCardPhoneTypes.Default;
         }
 
         /// <summary>

@@ -135,6 +135,10 @@ namespace com.belterel.mobilesync.Converter
                                 }
                             }
                         }
+                        else
+                        {
+                            updateReminder = true;
+                        }
                     }
                 }
             }
@@ -575,13 +579,13 @@ namespace com.belterel.mobilesync.Converter
 
         private DateTime ICalHelper_CreateReminderTimeFromTrigger(ITrigger trigger, DateTime startTime)
         {
-            if (trigger == null || trigger.DateTime?.Date == null)
+            if (trigger == null || (!trigger.IsRelative && trigger.DateTime?.Date == null))
             {
                 Logger.Warn($"could not create reminder from ical event: trigger = {trigger == null}, datetime: {trigger?.DateTime == null}, date: {trigger?.DateTime?.Date == null}");
                 return startTime;
             }
 
-            var dtReminder = trigger.DateTime.Date;
+            var dtReminder = trigger.DateTime?.Date;
 
             // if an empty new iOS datetime is send -> use start date instead of this (apple min date)
             if (dtReminder.Equals(APPLE_MIN_DATE.Date))
