@@ -149,8 +149,9 @@ namespace com.belterel.mobilesync.Converter
             if (card.EmailAddresses.Count > 0)
             {
                 ad.Email = "";
-                //the card carries the first four additional addresses: those left out of it were removed
-                tempMails.RemoveRange(0, Math.Min(4, tempMails.Count));
+                //the card carries the first four additional addresses: those left out of it were removed, the later ones stay behind the card's
+                var laterMails = tempMails.Skip(4).ToList();
+                tempMails.Clear();
                 foreach (vCardEmailAddress emailaddr in card.EmailAddresses)
                 {
                     if (!string.IsNullOrEmpty(emailaddr.Address))
@@ -168,6 +169,7 @@ namespace com.belterel.mobilesync.Converter
                         }
                     }
                 }
+                tempMails.AddRange(laterMails.Where(m => !tempMails.Contains(m)));
             }
             ad.AdditionalEmail = tempMails;
             var Phone_IsEqual = true;
