@@ -79,9 +79,11 @@ namespace MobileSyncService.Tests.Service
             var settings = new SyncSettings {CompanyServiceUrl = "https://sync.production.example:5000", AutoUpdate = false};
             settings.SyncAPIUser.Username = null;
 
-            var output = RunService(settings, "worker could not be initialized", file =>
+            // the host watches for Ctrl+C only once the service's Start has returned
+            var output = RunService(settings, "press Ctrl+C to stop", file =>
                 Assert.Contains("<CompanyServiceUrl>https://syncbackend.example</CompanyServiceUrl>", File.ReadAllText(file)));
 
+            Assert.Contains("worker could not be initialized", output);
             Assert.Contains("Es wurde noch kein Benutzer hinterlegt.", output);
             Assert.DoesNotContain("Synchronisationsdaten werden abgefragt", output);
         }
