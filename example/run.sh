@@ -16,7 +16,7 @@ pids=()
 trap 'kill "${pids[@]}" 2>/dev/null || true' EXIT
 if [ -n "${fresh:-}" ]; then
   mono stubs/SqlServer/bin/Debug/net48/SqlServer.exe --port 14333 --db "$out/belterel.db" \
-       --sql 002_combelterel/sql/CrmSchema.sql --sql 002_combelterel/sql/ExampleData.sql & pids+=($!)
+       --sql com.belterel.dal/sql/CrmSchema.sql --sql com.belterel.dal/sql/ExampleData.sql & pids+=($!)
 else
   mono stubs/SqlServer/bin/Debug/net48/SqlServer.exe --port 14333 --db "$out/belterel.db" & pids+=($!)
 fi
