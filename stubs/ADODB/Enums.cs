@@ -1,6 +1,6 @@
 // Stand-in for the ADODB COM library of Windows (ActiveX Data Objects), used so this project builds
 // and its code runs under Mono. It is NOT the real library: only the enum members that the code of
-// 001_combeltereldevInterop names are here, with ADO's documented numeric values.
+// com.belterel.dev names are here, with ADO's documented numeric values.
 
 namespace ADODB
 {

@@ -1,6 +1,6 @@
 // Stand-in for the ADODB COM library of Windows (ActiveX Data Objects), used so this project builds
 // and its code runs under Mono. It is NOT the real library: a small disconnected, in-memory Recordset
-// with only the members that the code of 001_combeltereldevInterop calls (see RecordsetBridge.cs).
+// with only the members that the code of com.belterel.dev calls (see RecordsetBridge.cs).
 // It cannot run SQL: Open only accepts a recordset built with Fields.Append.
 
 using System;

@@ -1,6 +1,6 @@
 // Stand-in for the FPUSpreadADO COM library of the desktop host (its spread-sheet list control), used
 // so this project builds and its code runs under Mono. It is NOT the real library: a plain in-memory
-// grid of cell texts with row selection, holding only the members that 001_combeltereldevInterop uses
+// grid of cell texts with row selection, holding only the members that com.belterel.dev uses
 // (FFPane.cs, SelectionDao.cs). The enum's numeric values are the stand-in's own.
 
 using System.Collections.Generic;
