@@ -5,7 +5,7 @@
 set -euo pipefail
 cd "$(dirname "$0")/.."
 out=example/run
-bin=011_MobileSyncService/bin/Debug/net48
+bin=MobileSyncService/bin/Debug/net48
 [ -f "$bin/MobileSyncService.exe" ] || dotnet build MobileSyncService.sln -v q
 mkdir -p "$out"
 [ -f "$out/belterel.db" ] || fresh=1

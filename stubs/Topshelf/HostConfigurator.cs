@@ -1,5 +1,5 @@
 // Stand-in for the Topshelf service host library, NOT the real one: only the configurator members
-// that Program.cs of 011_MobileSyncService calls inside HostFactory.Run. There is no Windows service
+// that Program.cs of MobileSyncService calls inside HostFactory.Run. There is no Windows service
 // control manager here, so RunAsLocalSystem/StartAutomatically only record the choice.
 
 using System;

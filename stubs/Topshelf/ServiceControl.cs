@@ -1,5 +1,5 @@
 // Stand-in for the Topshelf service host library, NOT the real one: only the types that the code of
-// 011_MobileSyncService uses (MobileSyncServiceStarter implements ServiceControl, Updater calls
+// MobileSyncService uses (MobileSyncServiceStarter implements ServiceControl, Updater calls
 // HostControl.Stop()), written from those callers.
 
 namespace Topshelf
