@@ -28,14 +28,14 @@ namespace com.belterel.utils.COM
 
         public bool IsRealDateTime(string pDatetime)
         {
-            DateTime item2;
-            return DateTime.TryParse(pDatetime, out item2);
+            DateTime parsed;
+            return DateTime.TryParse(pDatetime, out parsed);
         }
 
         public string GetParsedDateTime(string pDatetime)
         {
-            DateTime item2;
-            return DateTime.TryParse(pDatetime, out item2) ? item2.ToString() : "";
+            DateTime parsed;
+            return DateTime.TryParse(pDatetime, out parsed) ? parsed.ToString() : "";
         }
 
         public string HTML2ASCII(string pHTML)
