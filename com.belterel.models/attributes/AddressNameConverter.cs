@@ -24,8 +24,7 @@ namespace com.belterel.models.attributes
 
         public void ToModel(object propValue, Address model, TitelList titelList)
         {
-            var address = (Address) model;
-            titelList.SetTitlesAndGivenNames(address, propValue as string);
+            titelList.SetTitlesAndGivenNames(model, propValue as string);
         }
     }
 }

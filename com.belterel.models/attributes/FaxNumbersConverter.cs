@@ -8,14 +8,11 @@ namespace com.belterel.models.attributes
     {
         public override object ToDB(object value)
         {
-            var attr = value as PhoneEntry;
+            var entry = value as PhoneEntry;
 
-            if (attr != null)
+            if (entry != null)
             {
-                var outRes = attr as PhoneEntry;
-                return outRes == null
-                    ? string.Empty
-                    : $"{outRes.CityCode} {outRes.Number}";
+                return $"{entry.CityCode} {entry.Number}";
             }
 
             return value ?? "";
@@ -23,17 +20,16 @@ namespace com.belterel.models.attributes
 
         public override object ToModel(object value)
         {
-            var attr = value as string;
-            if (attr != null)
+            var text = value as string;
+            if (text != null)
             {
-                var outRes = attr as string;
-                if (outRes.Trim().Length == 0)
+                if (text.Trim().Length == 0)
                 {
                     return null;
                 }
 
                 var res = new PhoneEntry();
-                var split = outRes.Split(' ');
+                var split = text.Split(' ');
                 if (split.Length > 0)
                 {
                     res.CityCode = split[0];
