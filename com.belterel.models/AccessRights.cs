@@ -253,9 +253,9 @@ namespace com.belterel.models
 
         private static void SafeRemove(Action<AccessRights> doAction, AccessRights value)
         {
-            var hasInnerRights = value.Rights.Count == 0;
+            var hasNoInnerRights = value.Rights.Count == 0;
             doAction(value);
-            if (!hasInnerRights && value.Rights.Count == 0 && value.EverybodyAccessType != AclAccessType.Read)
+            if (!hasNoInnerRights && value.Rights.Count == 0 && value.EverybodyAccessType != AclAccessType.Read)
             {
                 value.EverybodyAccessType = AclAccessType.Write;
             }

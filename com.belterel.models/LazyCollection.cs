@@ -31,7 +31,7 @@ namespace com.belterel.models
             set
             {
                 lazyField = new Lazy<List<T>>(() => value);
-                var isValueCreated = lazyField.Value;
+                _ = lazyField.Value;
             }
         }
 

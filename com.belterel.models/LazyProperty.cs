@@ -30,7 +30,7 @@ namespace com.belterel.models
             set
             {
                 lazyField = new Lazy<T>(() => value);
-                var isValueCreated = lazyField.Value;
+                _ = lazyField.Value;
             }
         }
 

@@ -49,18 +49,18 @@ namespace com.belterel.models.Helper
                 {
                     postalSalutation = postalSalutation.Replace("{NACHNAME}", "{TITEL}{NACHNAME}");
                 }
-                foreach (var dr in address.Titel)
+                foreach (var title in address.Titel)
                 {
-                    titel1 += dr + " ";
+                    titel1 += title + " ";
                 }
             }
 
             var titel2 = "";
             if (address.Titel2.Count > 0)
             {
-                foreach (var dr in address.Titel2)
+                foreach (var title in address.Titel2)
                 {
-                    titel2 += dr + " ";
+                    titel2 += title + " ";
                 }
             }
 
