@@ -206,7 +206,7 @@ namespace com.belterel.models.Helper
             {
                 foreach (string region in phoneUtil.GetSupportedRegions())
                 {
-                    int regionCountryCode = phoneUtil.GetCountryCodeForRegion(region.ToString());
+                    int regionCountryCode = phoneUtil.GetCountryCodeForRegion(region);
                     if (normalisedNumber.StartsWith(regionCountryCode.ToString()) || normalisedNumber.StartsWith("00" + regionCountryCode.ToString()))
                     {
                         countryCode = regionCountryCode;
@@ -258,7 +258,7 @@ namespace com.belterel.models.Helper
                         {
                             if (i == 0) break; //Text vor der Nummer: die ganze Angabe parsen
                             number = PhoneNumberUtil.NormalizeDigitsOnly(number.Substring(0, i));
-                            return RemoveCountryCodeFromNumber(number, countryCode); ;
+                            return RemoveCountryCodeFromNumber(number, countryCode);
                         }
                     }
                     i++;
@@ -267,7 +267,7 @@ namespace com.belterel.models.Helper
             catch {}
 
             number = number.Trim();
-            return RemoveCountryCodeFromNumber(number, countryCode); ;
+            return RemoveCountryCodeFromNumber(number, countryCode);
         }
 
         private static string RemoveCountryCodeFromNumber(string number, string countryCode)
