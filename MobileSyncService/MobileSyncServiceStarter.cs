@@ -49,9 +49,9 @@ namespace ZalmeNia
         {
             _syncSettings = syncSettings;
             eventLogPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().CodeBase);
-            var cl = System.Reflection.Assembly.GetExecutingAssembly()
+            var version = System.Reflection.Assembly.GetExecutingAssembly()
                             .GetName().Version.ToString();
-            Worker = new JobWorker(cl);
+            Worker = new JobWorker(version);
             Worker.Worker.RunWorkerCompleted += Worker_RunWorkerCompleted;
         }
 
