@@ -50,7 +50,7 @@ namespace com.belterel.interop.Models
         {
             get
             {
-                return (bool)Conversions.ToBoolean(NewLateBinding.LateGet(m_oFFSelectionApiList, null, "BookActOnShortOffer", new object[]
+                return Conversions.ToBoolean(NewLateBinding.LateGet(m_oFFSelectionApiList, null, "BookActOnShortOffer", new object[]
                 {
 
                 }, null, null, null));
@@ -147,8 +147,7 @@ namespace com.belterel.interop.Models
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
-                throw new Exception(string.Format("Es ist ein Fehler beim Zugriff auf ein Element der Selection aufgetreten. Ursache: {0}", ex2.Message), ex2);
+                throw new Exception(string.Format("Es ist ein Fehler beim Zugriff auf ein Element der Selection aufgetreten. Ursache: {0}", ex.Message), ex);
             }
         }
 
@@ -174,8 +173,7 @@ namespace com.belterel.interop.Models
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
-                throw new Exception(string.Format("Es ist ein Fehler beim Zugriff auf ein Element der Selection aufgetreten. Ursache: {0}", ex2.Message), ex2);
+                throw new Exception(string.Format("Es ist ein Fehler beim Zugriff auf ein Element der Selection aufgetreten. Ursache: {0}", ex.Message), ex);
             }
         }
 
@@ -201,8 +199,7 @@ namespace com.belterel.interop.Models
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
-                throw new Exception(string.Format("Es ist ein Fehler beim Zugriff auf ein Element der Selection aufgetreten. Ursache: {0}", ex2.Message), ex2);
+                throw new Exception(string.Format("Es ist ein Fehler beim Zugriff auf ein Element der Selection aufgetreten. Ursache: {0}", ex.Message), ex);
             }
         }
 
@@ -228,8 +225,7 @@ namespace com.belterel.interop.Models
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
-                throw new Exception(string.Format("Es ist ein Fehler beim Zugriff auf ein Element der Selection aufgetreten. Ursache: {0}", ex2.Message), ex2);
+                throw new Exception(string.Format("Es ist ein Fehler beim Zugriff auf ein Element der Selection aufgetreten. Ursache: {0}", ex.Message), ex);
             }
         }
 
@@ -255,14 +251,13 @@ namespace com.belterel.interop.Models
             catch (Exception ex)
             {
                 ProjectData.SetProjectError(ex);
-                Exception ex2 = ex;
-                throw new Exception(string.Format("Es ist ein Fehler beim Zugriff auf ein Element der Selection aufgetreten. Ursache: {0}", ex2.Message), ex2);
+                throw new Exception(string.Format("Es ist ein Fehler beim Zugriff auf ein Element der Selection aufgetreten. Ursache: {0}", ex.Message), ex);
             }
         }
 
         public bool ContainsByDSN(Guid dsn)
         {
-            return (bool)Conversions.ToBoolean(NewLateBinding.LateGet(m_oFFSelectionApiList, null, "ContainsByDSN", new object[]
+            return Conversions.ToBoolean(NewLateBinding.LateGet(m_oFFSelectionApiList, null, "ContainsByDSN", new object[]
             {
                 dsn.ToString()
             }, null, null, null));
@@ -270,7 +265,7 @@ namespace com.belterel.interop.Models
 
         public bool ContainsByAddressDSN(Guid dsn)
         {
-            return (bool)Conversions.ToBoolean(NewLateBinding.LateGet(m_oFFSelectionApiList, null, "ContainsByAddressDSN", new object[]
+            return Conversions.ToBoolean(NewLateBinding.LateGet(m_oFFSelectionApiList, null, "ContainsByAddressDSN", new object[]
             {
                 dsn.ToString()
             }, null, null, null));
@@ -278,7 +273,7 @@ namespace com.belterel.interop.Models
 
         public bool ContainsByEstateDSN(Guid dsn)
         {
-            return (bool)Conversions.ToBoolean(NewLateBinding.LateGet(m_oFFSelectionApiList, null, "ContainsByEstateDSN", new object[]
+            return Conversions.ToBoolean(NewLateBinding.LateGet(m_oFFSelectionApiList, null, "ContainsByEstateDSN", new object[]
             {
                 dsn.ToString()
             }, null, null, null));
@@ -286,7 +281,7 @@ namespace com.belterel.interop.Models
 
         public bool ContainsByInquiryDSN(Guid dsn)
         {
-            return (bool)Conversions.ToBoolean(NewLateBinding.LateGet(m_oFFSelectionApiList, null, "ContainsByInquiryDSN", new object[]
+            return Conversions.ToBoolean(NewLateBinding.LateGet(m_oFFSelectionApiList, null, "ContainsByInquiryDSN", new object[]
             {
                 dsn.ToString()
             }, null, null, null));
