@@ -52,9 +52,9 @@ namespace ZalmeNia
                 if (_syncSettings.AutoUpdate)
                 {
                     var updateIntervall = ShouldNotClashWithSyncIntervall(_syncSettings);
-                    int syncInterall = _syncSettings.IntervalInMinutes == -1 ? DefaultIntervall : _syncSettings.IntervalInMinutes;
+                    int syncIntervall = _syncSettings.IntervalInMinutes == -1 ? DefaultIntervall : _syncSettings.IntervalInMinutes;
 
-                    Logger.Info($"using syncIntervall: {syncInterall} and updateIntervall: {updateIntervall}");
+                    Logger.Info($"using syncIntervall: {syncIntervall} and updateIntervall: {updateIntervall}");
 
                     timer = new Timer(UpdateChecker_Callback, null, TimeSpan.FromSeconds(45), TimeSpan.FromMinutes(updateIntervall));
                 }
