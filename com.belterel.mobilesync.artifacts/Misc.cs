@@ -154,14 +154,14 @@ namespace com.belterel.mobilesync.artifacts
         /// </summary>
         public static string EncryptRJ256(string plain)
         {
-            string iv128 = "VQnTSspkEdFcq9yBTcL1pyo3Hcqf3M0nMFHHqOIv7Xc=";
+            string key = "VQnTSspkEdFcq9yBTcL1pyo3Hcqf3M0nMFHHqOIv7Xc=";
             RijndaelManaged rjm = new RijndaelManaged
             {
                 KeySize = 256,
                 BlockSize = 128,
                 Padding = PaddingMode.Zeros,
                 Mode = CipherMode.ECB,
-                Key = Convert.FromBase64String(iv128)
+                Key = Convert.FromBase64String(key)
             };
 
             rjm.GenerateIV();
@@ -184,7 +184,7 @@ namespace com.belterel.mobilesync.artifacts
         /// </summary>
         public static string DecryptRJ256(string str)
         {
-            string iv128 = "VQnTSspkEdFcq9yBTcL1pyo3Hcqf3M0nMFHHqOIv7Xc=";
+            string key = "VQnTSspkEdFcq9yBTcL1pyo3Hcqf3M0nMFHHqOIv7Xc=";
             var b = Convert.FromBase64String(str);
             string plaintext = "";
             using (var rjm = new RijndaelManaged())
@@ -195,7 +195,7 @@ namespace com.belterel.mobilesync.artifacts
                     rjm.BlockSize = 128;
                     rjm.Padding = PaddingMode.Zeros;
                     rjm.Mode = CipherMode.ECB;
-                    rjm.Key = Convert.FromBase64String(iv128);
+                    rjm.Key = Convert.FromBase64String(key);
                     rjm.GenerateIV();
                     ICryptoTransform cd = rjm.CreateDecryptor(rjm.Key, rjm.IV);
 
