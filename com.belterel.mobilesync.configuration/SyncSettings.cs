@@ -89,13 +89,13 @@ namespace com.belterel.mobilesync.configuration
         [XmlIgnore]
         public DateTime AktivityFrom
         {
-            get { return DateTime.Now.AddDays((DaysPast * -1)); }
+            get { return DateTime.Now.AddDays(DaysPast * -1); }
         }
 
         [XmlIgnore]
         public DateTime AktivityTo
         {
-            get { return DateTime.Now.AddDays((DaysFuture)); }
+            get { return DateTime.Now.AddDays(DaysFuture); }
         }
 
         public Boolean Debug { get; set; }
