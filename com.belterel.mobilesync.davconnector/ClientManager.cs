@@ -6,7 +6,7 @@ using CardDav;
 namespace com.belterel.mobilesync.davconnector
 {
     /// <summary>
-    /// Many Clients for Many IsUser
+    /// Many Clients for Many Users
     /// </summary>
     public static class ClientManager
     {
@@ -57,8 +57,7 @@ namespace com.belterel.mobilesync.davconnector
             {
                 throw new Exception("BaikalUrl was empty");
             }
-            var ret = BaikalUrl;
-            return ret;
+            return BaikalUrl;
         }
         
         public static void ClearAll()
