@@ -59,7 +59,7 @@ namespace com.belterel.mobilesync.davconnector.Authenticator
             }
             //create new Token + Client/Store Token Object in Dict
             TokenObject = GetToken(TokenObject, apiUser);
-            return _clients.AddOrUpdate(apiUser.Username, TokenObject, (user, newToken) => newToken);
+            return _clients.AddOrUpdate(apiUser.Username, TokenObject, (user, existingToken) => existingToken);
         }
         private static bool IsTokenExpired(ResponseToken token)
         {
@@ -89,8 +89,7 @@ namespace com.belterel.mobilesync.davconnector.Authenticator
                 var response = RestClient.Execute(request);
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
-                    var tokenObject = JsonConvert.DeserializeObject<ResponseToken>(response.Content);
-                    return tokenObject;
+                    return JsonConvert.DeserializeObject<ResponseToken>(response.Content);
                 }
                 else
                 {
