@@ -642,10 +642,10 @@ or stichwort like '%' + @searchString + '%'
 
             switch (column)
             {
-                case 1:
+                case selectionColumnExposeType:
                     retrieveColumn = (i) => { return selectionList.GetListItemByIndex(i).DocumentType.ToString(); };
                     break;
-                case 14:
+                case selectionColumnEstateDsn:
                     retrieveColumn = (i) => { return selectionList.GetListItemByIndex(i).EstateDSN.ToString("B"); };
                     break;
                 default:

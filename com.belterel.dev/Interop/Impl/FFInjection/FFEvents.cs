@@ -143,8 +143,7 @@ namespace com.belterel.dev.Interop.Impl.FFInjection
     public string X_MergeFieldGet(Object strMergefield, ref object rsDatensatz, object blnSuccess)
     {
       object [] i = new object [] {strMergefield, rsDatensatz, blnSuccess};
-      string c= CallEvent("X_MergeFieldGet", i);
-      return c;
+      return CallEvent("X_MergeFieldGet", i);
     }
 
     public void X_MergeFieldFillList(Object list)
