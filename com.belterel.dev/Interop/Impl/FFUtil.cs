@@ -30,8 +30,8 @@ namespace com.belterel.dev.Interop.Impl
                     {
                         if (lcid != "0")
                         {
-                            var x = tmpText.ToString().Replace("}", "").Replace("{", "");
-                            var lcidPlatzhalter = "{" + x + "_LCID" + lcid + "}";
+                            var platzhalterName = tmpText.Replace("}", "").Replace("{", "");
+                            var lcidPlatzhalter = "{" + platzhalterName + "_LCID" + lcid + "}";
                             replace = Dev.Application.FFUtil.GetSinglePlatzhalter(entity, lcidPlatzhalter, false, replace);
                         }
                     }
@@ -41,11 +41,11 @@ namespace com.belterel.dev.Interop.Impl
 
                     if (String.IsNullOrEmpty(replace))
                     {
-                        var x = tmpText.ToString().Replace("{", "").Replace("}", "");
-                        replace = Dev.Application.FFUtil.GetSinglePlatzhalter(entity, x, false, "");
+                        var platzhalterName = tmpText.Replace("{", "").Replace("}", "");
+                        replace = Dev.Application.FFUtil.GetSinglePlatzhalter(entity, platzhalterName, false, "");
                     }
 
-                    returnText = returnText.Replace(tmpText.ToString(), replace);
+                    returnText = returnText.Replace(tmpText, replace);
                 }
                 catch
                 {
