@@ -1,5 +1,4 @@
 using System;
-using system = System;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
@@ -404,7 +403,6 @@ namespace com.belterel
 
                         foreach (var item in ctrl.DropDownItems)
                         {
-                            Type ctl1 = ctrl.GetType();
                             PropertyInfo prp1 = ctl.GetProperty("Text");
                             if (prp1 != null)
                             {
