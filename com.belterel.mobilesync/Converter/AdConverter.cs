@@ -187,14 +187,13 @@ namespace com.belterel.mobilesync.Converter
                     || string.Join(" ", ad.Titel.Concat(ad.Givennames)) != string.Join(" ", oldAddress.Titel.Concat(oldAddress.Givennames))
                     || !(ad.ContactPicture.Value?.FileData.Value ?? new byte[0]).SequenceEqual(oldAddress.ContactPicture.Value?.FileData.Value ?? new byte[0]))
                 {
-                    var val = oldAddress;
-                    elneVik.Dal.Address.GetTitelList().SetTitlesAndGivenNames(val, ad.Name);
-                    val.Givennames = ad.Givennames;
-                    val.Titel = ad.Titel;
-                    val.Birthday = ad.Birthday;
-                    val.Modified = ad.Modified;
-                    val.ContactPicture.Value = ad.ContactPicture.Value;
-                    return val;
+                    elneVik.Dal.Address.GetTitelList().SetTitlesAndGivenNames(oldAddress, ad.Name);
+                    oldAddress.Givennames = ad.Givennames;
+                    oldAddress.Titel = ad.Titel;
+                    oldAddress.Birthday = ad.Birthday;
+                    oldAddress.Modified = ad.Modified;
+                    oldAddress.ContactPicture.Value = ad.ContactPicture.Value;
+                    return oldAddress;
                 }
                 return null;
             }
@@ -344,28 +343,28 @@ namespace com.belterel.mobilesync.Converter
                     {
                         switch (entry.Key)
                         {
-                            case 0:
+                            case (int)models.Enums.PhoneType.Work:
                                 myclone.Phones.Add(new vCardPhone(entry.Value.FormatedNumber.Trim(), vCardPhoneTypes.Work));
                                 break;
-                            case 1:
+                            case (int)models.Enums.PhoneType.Home:
                                 myclone.Phones.Add(new vCardPhone(entry.Value.FormatedNumber.Trim(), vCardPhoneTypes.Home));
                                 break;
-                            case 2:
+                            case (int)models.Enums.PhoneType.Mobil:
                                 myclone.Phones.Add(new vCardPhone(entry.Value.FormatedNumber.Trim(), vCardPhoneTypes.Cellular));
                                 break;
-                            case 3:
+                            case (int)models.Enums.PhoneType.Pager:
                                 myclone.Phones.Add(new vCardPhone(entry.Value.FormatedNumber.Trim(), vCardPhoneTypes.MessagingService));
                                 break;
-                            case 4:
+                            case (int)models.Enums.PhoneType.Other:
                                 myclone.Phones.Add(new vCardPhone(entry.Value.FormatedNumber.Trim(), vCardPhoneTypes.BBS));
                                 break;
-                            case 5:
+                            case (int)models.Enums.PhoneType.Other1:
                                 myclone.Phones.Add(new vCardPhone(entry.Value.FormatedNumber.Trim(), vCardPhoneTypes.Voice));
                                 break;
-                            case 6:
+                            case (int)models.Enums.PhoneType.Other2:
                                 myclone.Phones.Add(new vCardPhone(entry.Value.FormatedNumber.Trim(), vCardPhoneTypes.Car));
                                 break;
-                            case 7:
+                            case (int)models.Enums.PhoneType.Other3:
                                 myclone.Phones.Add(new vCardPhone(entry.Value.FormatedNumber.Trim(), vCardPhoneTypes.Pager));
                                 break;
                             default:
@@ -647,7 +646,7 @@ namespace com.belterel.mobilesync.Converter
         /// <returns> Correct Pone Type.</returns>
         private vCardPhoneTypes GetPhoneType(vCardPhoneTypes types)
         {
-            var tmpString = types.ToString().ToString().ToUpper();
+            var tmpString = types.ToString().ToUpper();
             if (tmpString.Contains("CELL"))
                 return vCardPhoneTypes.Cellular;
             if (tmpString.Contains("FAX"))
