@@ -34,14 +34,14 @@ namespace com.belterel.mobilesync.Converter
 
         public ICalendar ConvertToRightItem(AppointmentSyncModel model, Client davClient, ElneVik elneVik, bool includeActivityTypeInSubject = true, bool includeParticipantInformation = true, bool includeLinkedAddressInformation = true, string subjectDelimeter = " | ", string noteDelimeter = "__FFDATA__", bool denyAllLinkedInformation = false, bool includeLinkedActivityInformation = true, bool includeLinkedEstatesInformation = true, bool includeLinkedProjectInformation = true)
         {
-            Activity news = model.LeftEntity.Value as Activity;
+            Activity activity = model.LeftEntity.Value as Activity;
 
             Ical.Net.Calendar ical = new Calendar();
 
             ICalendar existICal = ICalHelper_GetICalendar(davClient, model);
 
             Ical.Net.Event iCalEvt = ical.Create<Ical.Net.Event>();
-            iCalEvt.Uid = news.DSN.ToString().ToLower();
+            iCalEvt.Uid = activity.DSN.ToString().ToLower();
 
             try
             {
@@ -53,15 +53,15 @@ namespace com.belterel.mobilesync.Converter
             catch
             { }
 
-            if (news.AccessRights.Rights.Count > 0 && news.AccessRights.Rights.Any(s => s.DSN == elneVik.CurrentUser.DSN &&
+            if (activity.AccessRights.Rights.Count > 0 && activity.AccessRights.Rights.Any(s => s.DSN == elneVik.CurrentUser.DSN &&
                 s.AccessType == AclAccessType.Delete))
             {
                 iCalEvt.Class = "PRIVATE";
             }
 
-            iCalEvt.Location = news.Location;
+            iCalEvt.Location = activity.Location;
 
-            var subjectAndNote = ParseRight_AppointmentSubjectAndNote(news,
+            var subjectAndNote = ParseRight_AppointmentSubjectAndNote(activity,
                 includeActivityTypeInSubject, includeParticipantInformation, subjectDelimeter, noteDelimeter, denyAllLinkedInformation, includeLinkedActivityInformation, includeLinkedEstatesInformation, includeLinkedProjectInformation, elneVik);
 
             iCalEvt.Summary = subjectAndNote.Item1;
@@ -82,21 +82,21 @@ namespace com.belterel.mobilesync.Converter
             CalDateTime to;
             try
             {
-                if (news.ActivityDateFrom != DateTime.MinValue && news.ActivityDateTo == DateTime.MinValue)
+                if (activity.ActivityDateFrom != DateTime.MinValue && activity.ActivityDateTo == DateTime.MinValue)
                 {
-                    news.ActivityDateTo = news.ActivityDateFrom.AddMinutes(30);
+                    activity.ActivityDateTo = activity.ActivityDateFrom.AddMinutes(30);
                 }
-                from = new CalDateTime(news.ActivityDateFrom, tzId);
-                to = new CalDateTime(news.ActivityDateTo, tzId);
+                from = new CalDateTime(activity.ActivityDateFrom, tzId);
+                to = new CalDateTime(activity.ActivityDateTo, tzId);
             }
             catch (Exception)
             {
-                from = new CalDateTime(news.ActivityDateFrom);
-                to = new CalDateTime(news.ActivityDateTo);
+                from = new CalDateTime(activity.ActivityDateFrom);
+                to = new CalDateTime(activity.ActivityDateTo);
             }
 
-            if ((news.ActivityDateFrom == news.ActivityDateTo && news.ActivityDateFrom.TimeOfDay.Hours == 0 && news.ActivityDateFrom.TimeOfDay.Minutes == 0 && news.ActivityDateTo.TimeOfDay.Hours == 0 && news.ActivityDateTo.TimeOfDay.Minutes == 0) ||
-                 (news.ActivityDateFrom.TimeOfDay.Hours == 0 && news.ActivityDateFrom.TimeOfDay.Minutes == 0 && news.ActivityDateTo.TimeOfDay.Hours == 0 && news.ActivityDateTo.TimeOfDay.Minutes == 0))
+            if ((activity.ActivityDateFrom == activity.ActivityDateTo && activity.ActivityDateFrom.TimeOfDay.Hours == 0 && activity.ActivityDateFrom.TimeOfDay.Minutes == 0 && activity.ActivityDateTo.TimeOfDay.Hours == 0 && activity.ActivityDateTo.TimeOfDay.Minutes == 0) ||
+                 (activity.ActivityDateFrom.TimeOfDay.Hours == 0 && activity.ActivityDateFrom.TimeOfDay.Minutes == 0 && activity.ActivityDateTo.TimeOfDay.Hours == 0 && activity.ActivityDateTo.TimeOfDay.Minutes == 0))
             {
                 to.Value = to.Value.AddDays(1);
                 iCalEvt.IsAllDay = true;
@@ -106,15 +106,15 @@ namespace com.belterel.mobilesync.Converter
             iCalEvt.End = to;
 
             bool updateReminder = false;
-            if (!news.Done && news.Reminder >= DateTime.Now)
+            if (!activity.Done && activity.Reminder >= DateTime.Now)
             {
-                if (news.Reminder.TimeOfDay.Ticks != 0)
+                if (activity.Reminder.TimeOfDay.Ticks != 0)
                 {
                     IAlarm reminder = new Alarm();
 
                     reminder.Action = AlarmAction.Display;
-                    reminder.Summary = news.Subject;
-                    reminder.Trigger = new Trigger(news.Reminder.Subtract(news.ActivityDateFrom));
+                    reminder.Summary = activity.Subject;
+                    reminder.Trigger = new Trigger(activity.Reminder.Subtract(activity.ActivityDateFrom));
 
                     iCalEvt.Alarms.Add(reminder);
 
@@ -143,8 +143,8 @@ namespace com.belterel.mobilesync.Converter
                 }
             }
 
-            iCalEvt.Created = new CalDateTime(news.Created, tzId);
-            iCalEvt.LastModified = new CalDateTime(news.Modified, tzId);
+            iCalEvt.Created = new CalDateTime(activity.Created, tzId);
+            iCalEvt.LastModified = new CalDateTime(activity.Modified, tzId);
 
             if (existICal != null && IsEqual(existICal.Events.FirstOrDefault(), iCalEvt) && !updateReminder)
             {
@@ -300,11 +300,11 @@ namespace com.belterel.mobilesync.Converter
         private bool IsEqual(IEvent oldEvent, IEvent newEvent)
         {
             var tempOldNote = oldEvent.Description.MapToString().Replace("\n", "").Replace("\r", "").Replace("\r\n", "");
-            var tempNof = newEvent.Description.MapToString().Replace("\n", "").Replace("\r", "").Replace("\r\n", "");
+            var tempNewNote = newEvent.Description.MapToString().Replace("\n", "").Replace("\r", "").Replace("\r\n", "");
 
             if (oldEvent.Location.MapToString() == newEvent.Location.MapToString() &&
                 oldEvent.Summary.MapToString() == newEvent.Summary.MapToString() &&
-                tempOldNote == tempNof &&
+                tempOldNote == tempNewNote &&
                 oldEvent.Class.MapToString() == newEvent.Class.MapToString() &&
                 oldEvent.Start.Value == newEvent.Start.Value &&
                 oldEvent.End.Value == newEvent.End.Value)
@@ -410,8 +410,8 @@ namespace com.belterel.mobilesync.Converter
                 Logger.Error(e);
             }
 
-            string invalid = "";
-            StringBuilder nameplate = new StringBuilder();
+            string readOnlySuffix = "";
+            StringBuilder invitationText = new StringBuilder();
 
             //get ICal information
             if (elneVik.IsNewerVersion("314"))
@@ -420,63 +420,63 @@ namespace com.belterel.mobilesync.Converter
                 ICalInformation iCalInformation = elneVik.GetICalInformation(akt.DSN, includeParticipantInformation);
                 if (iCalInformation != null)
                 {
-                    nameplate.Append(Environment.NewLine);
-                    nameplate.Append("Dieser Termin ist eine Termineinladung, die nur in BELTEREL geändert werden kann!");
-                    nameplate.Append(Environment.NewLine);
+                    invitationText.Append(Environment.NewLine);
+                    invitationText.Append("Dieser Termin ist eine Termineinladung, die nur in BELTEREL geändert werden kann!");
+                    invitationText.Append(Environment.NewLine);
 
                     switch (iCalInformation.MyParticipationStatus)
                     {
                         case ICalParticipationStatus.Declined:
-                            nameplate.Append("Status: abgesagt");
-                            invalid = " (SCHREIBGESCHÜTZT Termineinladung Status: abgesagt)";
+                            invitationText.Append("Status: abgesagt");
+                            readOnlySuffix = " (SCHREIBGESCHÜTZT Termineinladung Status: abgesagt)";
                             break;
 
                         case ICalParticipationStatus.NoResponse:
-                            nameplate.Append("Status: noch nicht beantwortet");
-                            invalid = " (SCHREIBGESCHÜTZT Termineinladung Status: noch nicht beantwortet)";
+                            invitationText.Append("Status: noch nicht beantwortet");
+                            readOnlySuffix = " (SCHREIBGESCHÜTZT Termineinladung Status: noch nicht beantwortet)";
                             break;
 
                         case ICalParticipationStatus.Accepted:
-                            nameplate.Append("Status: zugesagt");
-                            invalid = " (SCHREIBGESCHÜTZT Termineinladung Status: zugesagt)";
+                            invitationText.Append("Status: zugesagt");
+                            readOnlySuffix = " (SCHREIBGESCHÜTZT Termineinladung Status: zugesagt)";
                             break;
 
                         case ICalParticipationStatus.Maybe:
-                            nameplate.Append("Status: vielleicht teilnehmen");
-                            invalid = " (SCHREIBGESCHÜTZT Termineinladung Status: vielleicht teilnehmen)";
+                            invitationText.Append("Status: vielleicht teilnehmen");
+                            readOnlySuffix = " (SCHREIBGESCHÜTZT Termineinladung Status: vielleicht teilnehmen)";
                             break;
                     }
 
-                    nameplate.Append(Environment.NewLine);
-                    nameplate.Append("Weitere Teilnehmer: ");
+                    invitationText.Append(Environment.NewLine);
+                    invitationText.Append("Weitere Teilnehmer: ");
                     foreach (ICalParticipant participant in iCalInformation.Participants)
                     {
-                        nameplate.Append(Environment.NewLine);
-                        nameplate.Append(string.Format("{0} {1}", participant.Name, participant.Email));
+                        invitationText.Append(Environment.NewLine);
+                        invitationText.Append(string.Format("{0} {1}", participant.Name, participant.Email));
 
                         switch (participant.ParticipationStatus)
                         {
                             case ICalParticipationStatus.Declined:
-                                nameplate.Append(" (abgesagt)");
+                                invitationText.Append(" (abgesagt)");
                                 break;
 
                             case ICalParticipationStatus.NoResponse:
-                                nameplate.Append(" (noch nicht beantwortet)");
+                                invitationText.Append(" (noch nicht beantwortet)");
                                 break;
 
                             case ICalParticipationStatus.Accepted:
-                                nameplate.Append(" (zugesagt)");
+                                invitationText.Append(" (zugesagt)");
                                 break;
 
                             case ICalParticipationStatus.Maybe:
-                                nameplate.Append(" (vielleicht teilnehmen)");
+                                invitationText.Append(" (vielleicht teilnehmen)");
                                 break;
                         }
                     }
                 }
             }
 
-            subject += invalid;
+            subject += readOnlySuffix;
 
             if (!denyAllLinkedInformation)
             {
@@ -491,7 +491,7 @@ namespace com.belterel.mobilesync.Converter
                     {
                         note += Environment.NewLine + Environment.NewLine + noteDelimiter;
                     }
-                    note += shortDescriptions + Environment.NewLine + nameplate.ToString();
+                    note += shortDescriptions + Environment.NewLine + invitationText.ToString();
                 }
             }
 
