@@ -354,7 +354,7 @@ namespace com.belterel.mobilesync
         {
             if (!SyncSettings.SyncAddress) return;
 
-            int webAddressCount = 0;
+            int ffAddressCount = 0;
 
             bool isFirstTryUpdate = syncUser.LastChange == Misc.SystemDateTimeMinValue;
             if (isFirstTryUpdate)
@@ -368,11 +368,11 @@ namespace com.belterel.mobilesync
             Logger.Trace($"{Helper.FormatUserPrefix(syncUser)} Webserver-Adressen werden eingelesen...");
             List<AddressSyncModel> webAddresses = davConnector.GetContacts(syncUser, isFirstTryUpdate);
             Logger.Trace($"{Helper.FormatUserPrefix(syncUser)} BELTEREL-Adressen werden eingelesen...");
-            List<AddressSyncModel> ffAddresses = elneVik.GetAddresses(syncUser, syncRangeFrom, syncRangeTo, ref webAddressCount, webAddresses);
+            List<AddressSyncModel> ffAddresses = elneVik.GetAddresses(syncUser, syncRangeFrom, syncRangeTo, ref ffAddressCount, webAddresses);
             //Log Counts
-            Logger.Info($"{Helper.FormatUserPrefix(syncUser)} Anzahl Adressen in BELTEREL ({(isFirstTryUpdate ? "Initial" : "Update")}): {webAddressCount}");
+            Logger.Info($"{Helper.FormatUserPrefix(syncUser)} Anzahl Adressen in BELTEREL ({(isFirstTryUpdate ? "Initial" : "Update")}): {ffAddressCount}");
 
-            if (SkipWhenAddressCountGreaterOrEqualsThen(webAddressCount, syncUser, elneVik))
+            if (SkipWhenAddressCountGreaterOrEqualsThen(ffAddressCount, syncUser, elneVik))
             {
                 return;
             }
@@ -680,7 +680,7 @@ namespace com.belterel.mobilesync
 
         private bool SkipWhenAddressCountGreaterOrEqualsThen(int addressCount, SyncUser syncUser, ElneVik elnevik, int maxAddressCount = 5000)
         {
-            if (addressCount <= 5000)
+            if (addressCount <= maxAddressCount)
             {
                 return false;
             }
