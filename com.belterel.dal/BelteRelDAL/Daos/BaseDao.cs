@@ -77,7 +77,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
         {
             if (!OnRequestCurrentUser(this).ExtendedUserPermissions.GetForModel<T>())
             {
-                entities.RemoveAll(x => x.DSN == Guid.Empty || ((object) x as BaseModel)?.GetValueFromBag<BaseModel, Guid>(a => a.DSN) == Guid.Empty);
+                entities.RemoveAll(x => x.DSN == Guid.Empty || (x as BaseModel)?.GetValueFromBag<BaseModel, Guid>(a => a.DSN) == Guid.Empty);
                 Logger.Warn(String.Format("User {0} is not allowed to create [{1}]", OnRequestCurrentUser(this).LoginName, typeof(T)));
             }
         }
@@ -169,8 +169,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
         {
             var command = new SqlCommand($"SELECT Count(DSN) from {TableName} where dsn = @dsn");
             command.Parameters.Add("@dsn", SqlDbType.UniqueIdentifier).Value = dsn;
-            var countObj = DataManager.ExecuteScalar(command);
-            return (int)countObj > 0;
+            return (int)DataManager.ExecuteScalar(command) > 0;
         }
 
         public virtual T TryMap(DataRow row)
@@ -316,8 +315,8 @@ namespace com.belterel.dal.BelteRelDAL.Daos
                     var notNullAttribute = attributesContainer.Attributes.FirstOrDefault(s => s is NotNullAttribute) as NotNullAttribute;
                     var propValue = GetValueFromDataObject(dataObject, propEntry);
 
-                    var propValueAsList = propValue as IAmLazy;
-                    if (propValueAsList != null && !propValueAsList.IsValueCreated)
+                    var lazyValue = propValue as IAmLazy;
+                    if (lazyValue != null && !lazyValue.IsValueCreated)
                         return null;
 
                     var sqlParameterList = ApplyConverterToDB(dataObject, propItem, attributesContainer, ConverterWay.ModelToDB, ref propValue, out bool stopMapping);
@@ -437,9 +436,9 @@ namespace com.belterel.dal.BelteRelDAL.Daos
                         propValue = attCurrentUser.Do(propValue, OnRequestCurrentUser(this));
                     }
                     //All attributes inheriting from HelperAttribute
-                    else if (attribute is HelperAttribute attCurTim)
+                    else if (attribute is HelperAttribute attHelper)
                     {
-                        propValue = attCurTim.Do(propValue, propItem, dataObject);
+                        propValue = attHelper.Do(propValue, propItem, dataObject);
                     }
                 }
 
@@ -516,16 +515,16 @@ namespace com.belterel.dal.BelteRelDAL.Daos
             }
             else
             {
-                ParallelQuery<DataRow> test = rowsAsArray.AsParallel();
+                ParallelQuery<DataRow> parallelRows = rowsAsArray.AsParallel();
                 if (sqlCommand.CommandText.indexOfIgnoreCase("ORDER BY") > 0)
                 {
-                    test = test.AsOrdered();
+                    parallelRows = parallelRows.AsOrdered();
                 }
 
-                result = test.WithDegreeOfParallelism(10).Select(mapperFunction);
+                result = parallelRows.WithDegreeOfParallelism(10).Select(mapperFunction);
             }
 
-            return (result)?.Where(s => s != null);
+            return result?.Where(s => s != null);
         }
 
         #endregion
