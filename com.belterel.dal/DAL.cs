@@ -235,14 +235,14 @@ namespace com.belterel
 
 		private TDaoType ResolveDaoType<TDaoType>()
 		{
-			var r = ResolveDaoType(typeof(TDaoType));
-			if (r == null)
+			var dao = ResolveDaoType(typeof(TDaoType));
+			if (dao == null)
 			{
 				return default(TDaoType);
 			}
 			else
 			{
-				return (TDaoType)((object)r);
+				return (TDaoType)dao;
 			}
 		}
 		private ILocatorClient ResolveDaoType(Type daoType)

@@ -68,11 +68,11 @@ namespace com.belterel.dal.BelteRelDAL.Daos {
                             {
                                 if (activityType.WithoutTime)
                                 {
-                                    baseEntity.Reminder = DateTime.Now.AddDays((double)activityType.Vorlage).AddMinutes((double)activityType.Minutes).Date;
+                                    baseEntity.Reminder = DateTime.Now.AddDays(activityType.Vorlage).AddMinutes(activityType.Minutes).Date;
                                 }
                                 else if (baseEntity.Reminder == DateTime.MinValue)
                                 {
-                                    baseEntity.Reminder = DateTime.Now.AddDays((double)activityType.Vorlage).AddMinutes((double)activityType.Minutes);
+                                    baseEntity.Reminder = DateTime.Now.AddDays(activityType.Vorlage).AddMinutes(activityType.Minutes);
                                 }
                             }
                         }
