@@ -539,36 +539,35 @@ namespace com.belterel.dal.BelteRelDAL.Daos
         }
 		private bool Exists(string table, Guid dsn)
         {
-	        bool isAclOff = IsAclOff;
-            bool Visible = false;
+            bool exists = false;
             switch (table)
             {
                 case "AKTDET":
-                    Visible = ((BaseDao<ActivityDet>)ActivityDetailsDao).Exists(dsn);
+                    exists = ((BaseDao<ActivityDet>)ActivityDetailsDao).Exists(dsn);
                     break;
                 case "OBJDET":
-                    Visible = ((BaseDao<EstateDet>)EstateDetailsDao).Exists(dsn);
+                    exists = ((BaseDao<EstateDet>)EstateDetailsDao).Exists(dsn);
                     break;
                 case "ANFDET":
-                    Visible = ((BaseDao<InquiryDet>)InquiryDetailsDao).Exists(dsn);
+                    exists = ((BaseDao<InquiryDet>)InquiryDetailsDao).Exists(dsn);
                     break;
                 case "DETAILSDET":
-                    Visible = ((BaseDao<DetailsDet>)AddressDetailsDao).Exists(dsn);
+                    exists = ((BaseDao<DetailsDet>)AddressDetailsDao).Exists(dsn);
                     break;
                 case "PROJEKTEDET":
-                    Visible = ((BaseDao<ProjectDet>)ProjectDetailsDao).Exists(dsn);
+                    exists = ((BaseDao<ProjectDet>)ProjectDetailsDao).Exists(dsn);
                     break;
                 case "AKTENDET":
-                    Visible = ((BaseDao<DocumentDet>)DocumentDetailsDao).Exists(dsn);
+                    exists = ((BaseDao<DocumentDet>)DocumentDetailsDao).Exists(dsn);
                     break;
                 case "VERTRÄGEDET":
-                    Visible = ((BaseDao<ContractDet>)ContractDetailsDao).Exists(dsn);
+                    exists = ((BaseDao<ContractDet>)ContractDetailsDao).Exists(dsn);
                     break;
                 default:
                     break;
             }
 
-            return Visible;
+            return exists;
 
         }
 		

@@ -130,7 +130,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos.Utils
                             if (dbVersionAttribute.MatchMode == eMatchMode.IsNewer ? !versionDao.IsNewerVersion(dbVersionAttribute.DBVersion) : !versionDao.IsNewerVersionOrEquals(dbVersionAttribute.DBVersion))
                                 continue;
 
-                        var obj = new AttributeContainer()
+                        var container = new AttributeContainer()
                         {
                             Converter = converters.FirstOrDefault(),
                             Column = column,
@@ -139,9 +139,9 @@ namespace com.belterel.dal.BelteRelDAL.Daos.Utils
                             Attributes = helperAttributes
                         };
 
-                        obj.ColumnName = GetColumnName(propInfo, obj);
+                        container.ColumnName = GetColumnName(propInfo, container);
 
-                        attributesForObj.Add(propInfo, obj);
+                        attributesForObj.Add(propInfo, container);
                     }
                 }
 
