@@ -60,7 +60,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
 
 		public virtual T GetById(Guid dsn)
 		{
-			var command = (SqlCommand)GetCommandForGetById(dsn);
+			var command = GetCommandForGetById(dsn);
 			return GetByCommand(command).FirstOrDefault();
 		}
 

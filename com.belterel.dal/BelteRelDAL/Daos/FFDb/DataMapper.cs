@@ -54,9 +54,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos.FFDb {
                 return Guid.Empty;
             }
 
-            Guid dsn = Guid.Parse(field.ToString());
-
-            return dsn;
+            return Guid.Parse(field.ToString());
         }
 
         /// <summary>
@@ -89,8 +87,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos.FFDb {
                     return defaultValue;
                 }
 
-                DateTime dt = (DateTime)field;
-                return dt;
+                return (DateTime)field;
             } catch {
                 return defaultValue;
             }
@@ -344,8 +341,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos.FFDb {
         /// <param name="value"></param>
         /// <returns></returns>
         public static object Map(bool value) {
-            int boolean = value ? 1 : 0;
-            return boolean;
+            return value ? 1 : 0;
         }
 
         /// <summary>
