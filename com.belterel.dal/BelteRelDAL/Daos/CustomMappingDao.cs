@@ -17,7 +17,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
         inner join {0} TLink on CM.Link_Dsn = TLink.Dsn
         where CM.Entity_Name in ({1}) and CM.Name in ({2})";
 
-        private const string SqlQuery2 = @"select TLink.*, Cm.Name as CmName from CustomMapping CM
+        private const string SqlQueryAllApiTagNames = @"select TLink.*, Cm.Name as CmName from CustomMapping CM
         inner join {0} TLink on CM.Link_Dsn = TLink.Dsn
         where cm.ENTITY_NAME = 'APITAGNAME'";
 
@@ -55,7 +55,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
         {
             var mappings = new Dictionary<string, TEntity>();
 
-            using (var sqlCommand = new SqlCommand(string.Format(SqlQuery2, dao.TableName)))
+            using (var sqlCommand = new SqlCommand(string.Format(SqlQueryAllApiTagNames, dao.TableName)))
             {
                 var table = dao.DataManager.FillDataTable(sqlCommand);
                 foreach (DataRow row in table.Rows)

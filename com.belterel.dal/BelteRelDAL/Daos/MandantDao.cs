@@ -315,7 +315,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos
                     komm.Parameters.Add("NAME", System.Data.SqlDbType.VarChar);
                     komm.Parameters["NAME"].Value = DataMapper.MapToString(theme.Value);
                     komm.Parameters.Add("DSN", System.Data.SqlDbType.Int);
-                    komm.Parameters["DSN"].Value = DataMapper.MapToString(theme.Key.ToString());
+                    komm.Parameters["DSN"].Value = DataMapper.MapToString(theme.Key);
 
                     if (DataManager.ExecuteNonQuery(komm) == 0)
                     {
@@ -349,15 +349,15 @@ namespace com.belterel.dal.BelteRelDAL.Daos
                     var query = "UPDATE [dbo].[X_ComboFeld] SET [DSN_X_Combo] = @DSNCOMBO ,[ComboFeld] = @FIELDVAL WHERE [DSN] = @DSN";
                     var temp = field.Key.Split('-');
 
-                    var k = new SqlCommand(query);
-                    k.Parameters.Add("DSNCOMBO", System.Data.SqlDbType.VarChar);
-                    k.Parameters["DSNCOMBO"].Value = DataMapper.MapToString(temp[0]);
-                    k.Parameters.Add("FIELDVAL", System.Data.SqlDbType.VarChar);
-                    k.Parameters["FIELDVAL"].Value = DataMapper.MapToString(field.Value);
-                    k.Parameters.Add("DSN", System.Data.SqlDbType.Int);
-                    k.Parameters["DSN"].Value = DataMapper.MapToString(temp[1]);
+                    var komm = new SqlCommand(query);
+                    komm.Parameters.Add("DSNCOMBO", System.Data.SqlDbType.VarChar);
+                    komm.Parameters["DSNCOMBO"].Value = DataMapper.MapToString(temp[0]);
+                    komm.Parameters.Add("FIELDVAL", System.Data.SqlDbType.VarChar);
+                    komm.Parameters["FIELDVAL"].Value = DataMapper.MapToString(field.Value);
+                    komm.Parameters.Add("DSN", System.Data.SqlDbType.Int);
+                    komm.Parameters["DSN"].Value = DataMapper.MapToString(temp[1]);
 
-                    if (DataManager.ExecuteNonQuery(k) == 0)
+                    if (DataManager.ExecuteNonQuery(komm) == 0)
                     {
                         InsertField(temp[1], temp[0], field.Value);
                     }

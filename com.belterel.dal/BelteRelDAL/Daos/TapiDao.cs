@@ -195,11 +195,11 @@ namespace com.belterel.dal.BelteRelDAL.Daos
                 return "";
             }
 
-            foreach (char Char in strValue.ToCharArray())
+            foreach (char character in strValue.ToCharArray())
             {
-                if (char.IsNumber(Char))
+                if (char.IsNumber(character))
                 {
-                    number += Char.ToString();
+                    number += character.ToString();
                 }
             }
 

@@ -83,7 +83,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos.Utils
             return t;
         }
 
-        private static MethodInfo AddSafe(String key, MethodInfo i)
+        private static MethodInfo AddSafe(String key, MethodInfo methodInfo)
         {
             lock (_lockType)
             {
@@ -95,7 +95,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos.Utils
 
                 try
                 {
-                    methodHolder.Add(key, i);
+                    methodHolder.Add(key, methodInfo);
                 }
                 catch (Exception ex)
                 {
@@ -104,7 +104,7 @@ namespace com.belterel.dal.BelteRelDAL.Daos.Utils
                 
             }
 
-            return i;
+            return methodInfo;
         }
     }
 }
