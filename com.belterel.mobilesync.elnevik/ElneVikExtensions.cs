@@ -8,24 +8,18 @@ namespace com.belterel.mobilesync.elnevik
 	{
 		public static string ReplaceToODBCDefaultFormat(this string s, DateTime dtStart, DateTime dtEnd, SyncUser syncUser)
 		{
-			bool flag;
-			DateTime? nullable = syncUser.LastChange;
-			DateTime systemDateTimeMinValue = Misc.SystemDateTimeMinValue;
-			flag = nullable.HasValue ? nullable.HasValue && nullable.GetValueOrDefault() == systemDateTimeMinValue : true;
-			string str = s;
-			string str1 = "{{dateStart}}";
-			DateTime value;
-			if (!flag)
+			DateTime? lastChange = syncUser.LastChange;
+			bool isFirstSync = !lastChange.HasValue || lastChange.Value == Misc.SystemDateTimeMinValue;
+			DateTime start;
+			if (!isFirstSync)
 			{
-				nullable = syncUser.LastChange;
-				systemDateTimeMinValue = nullable.Value;
-				value = systemDateTimeMinValue.ToLocalTime();
+				start = lastChange.Value.ToLocalTime();
 			}
 			else
 			{
-				value = dtStart;
+				start = dtStart;
 			}
-			return str.Replace(str1, ElneVikExtensions.ReplaceToODBCDefaultFormat(value)).Replace("{{dateEnd}}", ElneVikExtensions.ReplaceToODBCDefaultFormat((flag ? dtEnd : DateTime.Now)));
+			return s.Replace("{{dateStart}}", ElneVikExtensions.ReplaceToODBCDefaultFormat(start)).Replace("{{dateEnd}}", ElneVikExtensions.ReplaceToODBCDefaultFormat(isFirstSync ? dtEnd : DateTime.Now));
 		}
 
 		public static string ReplaceToODBCDefaultFormat(DateTime dt)
