@@ -51,8 +51,8 @@ namespace com.belterel.mobilesync.elnevik.Daos
 
 		public override List<AddressSyncModel> GetEntries(List<AddressSyncModel> leftItemList, List<AddressSyncModel> rightItemList, SyncUser syncUser, string mkmList, string aclPart, string extended = "")
 		{
-			string str = string.Format("AND {0}.IsLinkedContact = 0", this.TableName);
-			return base.GetEntries(leftItemList, rightItemList, syncUser, mkmList, aclPart, str);
+			string notLinkedFilter = string.Format("AND {0}.IsLinkedContact = 0", this.TableName);
+			return base.GetEntries(leftItemList, rightItemList, syncUser, mkmList, aclPart, notLinkedFilter);
 		}
 
 		public List<AddressSyncModel> GetLinkedContactsToDelete(SyncUser user)

@@ -48,13 +48,13 @@ namespace com.belterel.mobilesync.elnevik.Daos
 				return entities;
 			}
 			entities.ForEach((AppointmentSyncModel item) => {
-				Activity value = item.LeftEntity.Value as Activity;
-				if (value == null)
+				Activity activity = item.LeftEntity.Value as Activity;
+				if (activity == null)
 				{
 					return;
 				}
-				item.AD1_DSN = value.Address1DSN;
-				item.AD2_DSN = value.Address2DSN;
+				item.AD1_DSN = activity.Address1DSN;
+				item.AD2_DSN = activity.Address2DSN;
 			});
 			return base.Save(entities, user);
 		}

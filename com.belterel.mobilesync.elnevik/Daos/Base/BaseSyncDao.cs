@@ -76,15 +76,14 @@ namespace com.belterel.mobilesync.elnevik.Daos.Base
 		{
 			try
 			{
-				string str = string.Join(",", leftItemList.Select<ModelType, string>((ModelType s) => string.Format("'{0}'", s.LeftItemId.ToString())));
-				string str1 = string.Join(",", rightItemList.Select<ModelType, string>((ModelType s) => string.Format("'{0}'", (s.RightItemId ?? "").Replace("'", "''"))));
-				string str2 = (leftItemList.Count <= 0 ? "" : string.Format("{0}.DSN IN({1}) OR ", this.MainTableName, str));
-				string str3 = (rightItemList.Count <= 0 ? "" : string.Format("{0}.RightItemId IN({1}) OR ", this.TableName, str1));
-				string str4 = (string.Equals(this.MainTableName, "AKT", StringComparison.OrdinalIgnoreCase) ? " LEFT JOIN AKTIVITÄTENARTEN on AKT.ART_DSN = AKTIVITÄTENARTEN.DSN  " : "");
-				SqlCommand sqlCommand = new SqlCommand(string.Format("SELECT DISTINCT {0}.*, {1}.DSN AS mainTableDSN, {2}.LINK_DSN AS mkmLinkDSN FROM {3} \n                                LEFT JOIN {4} ON {5}.DSN = {6}.LeftItemID AND {7}\n                                {8}\n                                LEFT JOIN {9} on {10}.LINK_DSN = {11}.DSN AND {12}.MKM_DSN IN ({13})\n                                WHERE ({14}.RightUserID = @userId\n                                AND ({15} {16} ( ({17}.DSN IS NULL OR {18}.LINK_DSN IS NULL) {19}) ))", new object[] { this.TableName, this.MainTableName, this.MKMTable, this.TableName, this.MainTableName, this.MainTableName, this.TableName, aclPart, str4, this.MKMTable, this.MKMTable, this.MainTableName, this.MKMTable, mkmList, this.TableName, str2, str3, this.MainTableName, this.MKMTable, extended }));
+				string leftIds = string.Join(",", leftItemList.Select((ModelType s) => string.Format("'{0}'", s.LeftItemId.ToString())));
+				string rightIds = string.Join(",", rightItemList.Select((ModelType s) => string.Format("'{0}'", (s.RightItemId ?? "").Replace("'", "''"))));
+				string leftIdFilter = (leftItemList.Count <= 0 ? "" : string.Format("{0}.DSN IN({1}) OR ", this.MainTableName, leftIds));
+				string rightIdFilter = (rightItemList.Count <= 0 ? "" : string.Format("{0}.RightItemId IN({1}) OR ", this.TableName, rightIds));
+				string activityTypeJoin = (string.Equals(this.MainTableName, "AKT", StringComparison.OrdinalIgnoreCase) ? " LEFT JOIN AKTIVITÄTENARTEN on AKT.ART_DSN = AKTIVITÄTENARTEN.DSN  " : "");
+				SqlCommand sqlCommand = new SqlCommand(string.Format("SELECT DISTINCT {0}.*, {1}.DSN AS mainTableDSN, {2}.LINK_DSN AS mkmLinkDSN FROM {3} \n                                LEFT JOIN {4} ON {5}.DSN = {6}.LeftItemID AND {7}\n                                {8}\n                                LEFT JOIN {9} on {10}.LINK_DSN = {11}.DSN AND {12}.MKM_DSN IN ({13})\n                                WHERE ({14}.RightUserID = @userId\n                                AND ({15} {16} ( ({17}.DSN IS NULL OR {18}.LINK_DSN IS NULL) {19}) ))", new object[] { this.TableName, this.MainTableName, this.MKMTable, this.TableName, this.MainTableName, this.MainTableName, this.TableName, aclPart, activityTypeJoin, this.MKMTable, this.MKMTable, this.MainTableName, this.MKMTable, mkmList, this.TableName, leftIdFilter, rightIdFilter, this.MainTableName, this.MKMTable, extended }));
 				sqlCommand.Parameters.Add("@userId", SqlDbType.VarChar).Value = syncUser.BaikalAccount;
-				List<ModelType> byCommand = this.GetByCommand(sqlCommand);
-				return byCommand;
+				return this.GetByCommand(sqlCommand);
 			}
 			catch (Exception exception)
 			{
