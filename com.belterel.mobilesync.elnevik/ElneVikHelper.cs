@@ -8,20 +8,20 @@ namespace com.belterel.mobilesync.elnevik
 	{
 		public static string GetSyncMkmDsnList(User u, bool forActivities)
 		{
-			string strs = "";
+			string mkmDsnList = "";
 			if (!forActivities)
 			{
 				if (u.OutlookContactCharacteristicDsnList.Count == 0)
 				{
 					throw new Exception("Für den Benutzer wurden keine Synchronisationsmerkmale hinterlegt.");
 				}
-				foreach (Guid outlookContactCharacteristicDsnList in u.OutlookContactCharacteristicDsnList)
+				foreach (Guid characteristicDsn in u.OutlookContactCharacteristicDsnList)
 				{
-					strs = string.Concat(strs, "'", outlookContactCharacteristicDsnList.ToString(), "',");
+					mkmDsnList = string.Concat(mkmDsnList, "'", characteristicDsn.ToString(), "',");
 				}
-				if (strs.Length > 0)
+				if (mkmDsnList.Length > 0)
 				{
-					strs = strs.Substring(0, strs.Length - 1);
+					mkmDsnList = mkmDsnList.Substring(0, mkmDsnList.Length - 1);
 				}
 			}
 			else
@@ -30,41 +30,41 @@ namespace com.belterel.mobilesync.elnevik
 				{
 					throw new Exception("Für den Benutzer wurden keine Wiedervorlagenmerkmale hinterlegt.");
 				}
-				foreach (Guid toDoListCharacteristicDsnList in u.ToDoListCharacteristicDsnList)
+				foreach (Guid characteristicDsn in u.ToDoListCharacteristicDsnList)
 				{
-					strs = string.Concat(strs, "'", toDoListCharacteristicDsnList.ToString(), "',");
+					mkmDsnList = string.Concat(mkmDsnList, "'", characteristicDsn.ToString(), "',");
 				}
-				if (strs.Length > 0)
+				if (mkmDsnList.Length > 0)
 				{
-					strs = strs.Substring(0, strs.Length - 1);
+					mkmDsnList = mkmDsnList.Substring(0, mkmDsnList.Length - 1);
 				}
 			}
-			return strs;
+			return mkmDsnList;
 		}
 
 		public static string GetAclSql(User u, List<UserGroup> groups, string strTable, bool write)
 		{
-			string strs = string.Concat(" (", strTable, ".ACL LIKE '%U{", u.DSN.ToString(), "}");
+			string aclSql = string.Concat(" (", strTable, ".ACL LIKE '%U{", u.DSN.ToString(), "}");
 			if (write)
 			{
-				strs = string.Concat(strs, "X");
+				aclSql = string.Concat(aclSql, "X");
 			}
-			strs = string.Concat(new string[] { strs, "%' OR ", strTable, ".ACL IS Null " });
+			aclSql = string.Concat(new string[] { aclSql, "%' OR ", strTable, ".ACL IS Null " });
 			if (!write)
 			{
-				strs = string.Concat(new string[] { strs, "OR ", strTable, ".ACL LIKE '%G{1}R%' " });
+				aclSql = string.Concat(new string[] { aclSql, "OR ", strTable, ".ACL LIKE '%G{1}R%' " });
 			}
 			foreach (UserGroup group in groups)
 			{
-				strs = string.Concat(new string[] { strs, " OR ", strTable, ".ACL LIKE '%G{", group.DSN.ToString(), "}" });
+				aclSql = string.Concat(new string[] { aclSql, " OR ", strTable, ".ACL LIKE '%G{", group.DSN.ToString(), "}" });
 				if (write)
 				{
-					strs = string.Concat(strs, "X");
+					aclSql = string.Concat(aclSql, "X");
 				}
-				strs = string.Concat(strs, "%' ");
+				aclSql = string.Concat(aclSql, "%' ");
 			}
-			strs = string.Concat(strs, ") ");
-			return strs;
+			aclSql = string.Concat(aclSql, ") ");
+			return aclSql;
 		}
 	}
 }
