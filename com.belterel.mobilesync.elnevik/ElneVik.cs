@@ -212,10 +212,10 @@ namespace com.belterel.mobilesync.elnevik
           return;
 
         // ReSharper disable once ReplaceWithSingleCallToAny
-        var allBaseUserMkmNotExists = Dal.AddressCharacteristic.GetByEntityId(model.LeftItemId).Count(
+        var baseUserMkmExists = Dal.AddressCharacteristic.GetByEntityId(model.LeftItemId).Count(
           p => p != null && p.DSN == CurrentUser.OutlookContactCharacteristicDsnList.FirstOrDefault()) > 0;
 
-        if (allBaseUserMkmNotExists)
+        if (baseUserMkmExists)
         {
           Dal.AddressCharacteristic.RemoveCharacteristic(entity.DSN, CurrentUser.OutlookContactCharacteristicDsnList.FirstOrDefault());
           try

@@ -57,8 +57,8 @@ namespace com.belterel.mobilesync.elnevik
 			{
 				ElneVikCaching._dirtyLocks.TryAdd(syncUser, new object());
 			}
-			object item = null;
-			ElneVikCaching._dirtyLocks.TryGetValue(syncUser, out item);
+			object userLock = null;
+			ElneVikCaching._dirtyLocks.TryGetValue(syncUser, out userLock);
 			lock (ElneVikCaching._dirtyLocks)
 			{
 				if (ElneVikCaching.userActivityCache.ContainsKey(syncUser) && ElneVikCaching.userActivityCache.TryGetValue(syncUser, out activities))
@@ -110,10 +110,10 @@ namespace com.belterel.mobilesync.elnevik
 			{
 				activities = null;
 			}
-			object obj = null;
-			if (ElneVikCaching._dirtyLocks.TryRemove(user, out obj))
+			object userLock = null;
+			if (ElneVikCaching._dirtyLocks.TryRemove(user, out userLock))
 			{
-				obj = null;
+				userLock = null;
 			}
 		}
 	}
