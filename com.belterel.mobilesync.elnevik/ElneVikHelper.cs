@@ -17,7 +17,7 @@ namespace com.belterel.mobilesync.elnevik
 				}
 				foreach (Guid characteristicDsn in u.OutlookContactCharacteristicDsnList)
 				{
-					mkmDsnList = string.Concat(mkmDsnList, "'", characteristicDsn.ToString(), "',");
+					mkmDsnList += "'" + characteristicDsn.ToString() + "',";
 				}
 				if (mkmDsnList.Length > 0)
 				{
@@ -32,7 +32,7 @@ namespace com.belterel.mobilesync.elnevik
 				}
 				foreach (Guid characteristicDsn in u.ToDoListCharacteristicDsnList)
 				{
-					mkmDsnList = string.Concat(mkmDsnList, "'", characteristicDsn.ToString(), "',");
+					mkmDsnList += "'" + characteristicDsn.ToString() + "',";
 				}
 				if (mkmDsnList.Length > 0)
 				{
@@ -44,26 +44,26 @@ namespace com.belterel.mobilesync.elnevik
 
 		public static string GetAclSql(User u, List<UserGroup> groups, string strTable, bool write)
 		{
-			string aclSql = string.Concat(" (", strTable, ".ACL LIKE '%U{", u.DSN.ToString(), "}");
+			string aclSql = " (" + strTable + ".ACL LIKE '%U{" + u.DSN.ToString() + "}";
 			if (write)
 			{
-				aclSql = string.Concat(aclSql, "X");
+				aclSql += "X";
 			}
-			aclSql = string.Concat(new string[] { aclSql, "%' OR ", strTable, ".ACL IS Null " });
+			aclSql += "%' OR " + strTable + ".ACL IS Null ";
 			if (!write)
 			{
-				aclSql = string.Concat(new string[] { aclSql, "OR ", strTable, ".ACL LIKE '%G{1}R%' " });
+				aclSql += "OR " + strTable + ".ACL LIKE '%G{1}R%' ";
 			}
 			foreach (UserGroup group in groups)
 			{
-				aclSql = string.Concat(new string[] { aclSql, " OR ", strTable, ".ACL LIKE '%G{", group.DSN.ToString(), "}" });
+				aclSql += " OR " + strTable + ".ACL LIKE '%G{" + group.DSN.ToString() + "}";
 				if (write)
 				{
-					aclSql = string.Concat(aclSql, "X");
+					aclSql += "X";
 				}
-				aclSql = string.Concat(aclSql, "%' ");
+				aclSql += "%' ";
 			}
-			aclSql = string.Concat(aclSql, ") ");
+			aclSql += ") ";
 			return aclSql;
 		}
 	}
