@@ -1,6 +1,6 @@
 // Stand-in for the "CardDav" DAV client library that MobileSyncService calls (namespace CardDav), NOT the
-// real library. A small CardDAV/CalDAV client written from the call sites (006 DavConnector.cs and
-// ClientManager.cs, 003 JobWorker.cs, AdConverter.cs, AppointmentConverter.cs) and the public protocols:
+// real library. A small CardDAV/CalDAV client written from the call sites (com.belterel.mobilesync.davconnector DavConnector.cs and
+// ClientManager.cs, com.belterel.mobilesync JobWorker.cs, AdConverter.cs, AppointmentConverter.cs) and the public protocols:
 // WebDAV (RFC 4918), CardDAV (RFC 6352), CalDAV (RFC 4791) and sync-collection (RFC 6578).
 // HTTP goes through HttpWebRequest with basic auth; an HTTP error status (401, 403, 412, 404 on GET, ...)
 // surfaces as the WebException that HttpWebRequest throws, which the callers wrap in their BCxxx/BAxxx errors.

@@ -1,6 +1,6 @@
 // Stand-in for the "CardDav" DAV client library (namespace CardDav.Response), NOT the real library.
 // The answer types of a sync-collection REPORT (RFC 6578), shaped exactly as MobileSyncService uses them
-// (006 DavConnector.cs, 003 JobWorker.cs and the converters, 004 BaseSyncModel.cs).
+// (com.belterel.mobilesync.davconnector DavConnector.cs, com.belterel.mobilesync JobWorker.cs and the converters, com.belterel.mobilesync.artifacts BaseSyncModel.cs).
 using System;
 using System.Collections.Generic;
 using System.Net;

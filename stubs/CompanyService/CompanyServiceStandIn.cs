@@ -1,6 +1,6 @@
 // Stand-in for the company sync back end (the maker's sign-in and sync job service), NOT the real service.
 // This file: the HTTP side, an HttpListener on 127.0.0.1 only, written from the callers in
-// 006 Authenticator/AuthWorker.cs and AuthClientManager.cs (RestSharp 106 + Newtonsoft.Json). Routes (case-insensitive):
+// com.belterel.mobilesync.davconnector Authenticator/AuthWorker.cs and AuthManager.cs (RestSharp 106 + Newtonsoft.Json). Routes (case-insensitive):
 //   POST authentication/login                  body {"Username","Password"} -> 200 {"Token","Role":3,"Expiration"}, 401
 //   GET  api/sync/byCompany/{id}               -> 200 [Job...] of that company ([] if unknown)
 //   GET  api/sync/byServiceGroup/{group}       -> 200 [Job...] of every company of that group ([] if none)

@@ -11,7 +11,7 @@
 //                                               "AddressSyncToken": 0, "CalendarSyncToken": 0 } ] } ] } ]
 //   }
 // - ApiUsers: who may log in (authentication/login); the password is plain text, as the client sends it.
-// - DbPassword and the users' Password are Misc.EncryptRJ256 (004) of the plain text: the client decrypts both.
+// - DbPassword and the users' Password are Misc.EncryptRJ256 (com.belterel.mobilesync.artifacts) of the plain text: the client decrypts both.
 // - UserRole is ERole: 1 User, 2 CompanyAdmin, 3 Service, 4 SuperAdmin. User ids are unique over the whole file.
 // - A user's CompanyId is not stored: the answer takes it from its company; a job's SyncVersion is its company's.
 // - Written back: SyncVersion (updateSyncVersion), AddressSyncToken/CalendarSyncToken (updateSyncToken) and

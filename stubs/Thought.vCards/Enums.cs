@@ -1,5 +1,5 @@
 // Stand-in for the Thought.vCards library, NOT the real one: only the enums and members that the project's
-// code names (003 AdConverter), plus Default/Unknown/Preferred, which the reader needs for untyped or "pref" values.
+// code names (com.belterel.mobilesync AdConverter), plus Default/Unknown/Preferred, which the reader needs for untyped or "pref" values.
 
 using System;
 

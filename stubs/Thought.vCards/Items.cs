@@ -1,5 +1,5 @@
 // Stand-in for the Thought.vCards library, NOT the real one: the parts of a card (phone, e-mail, delivery address,
-// website, note, photo) and their collections, with the members that 003 AdConverter uses. Collections are lists,
+// website, note, photo) and their collections, with the members that com.belterel.mobilesync AdConverter uses. Collections are lists,
 // so Add, Clear, Count, RemoveAt, indexers, ForEach and LINQ work as the callers use them.
 
 using System.Collections.Generic;

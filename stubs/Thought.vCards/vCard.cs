@@ -1,5 +1,5 @@
-// Stand-in for the Thought.vCards library, NOT the real one: the card model with the members that 003 AdConverter
-// and 004 AddressSyncModel use. Text members start empty (never null), as the callers call Replace/Trim on them.
+// Stand-in for the Thought.vCards library, NOT the real one: the card model with the members that com.belterel.mobilesync AdConverter
+// and com.belterel.mobilesync.artifacts AddressSyncModel use. Text members start empty (never null), as the callers call Replace/Trim on them.
 
 using System;
 using System.IO;
