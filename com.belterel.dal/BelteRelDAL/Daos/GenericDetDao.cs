@@ -614,13 +614,13 @@ namespace com.belterel.dal.BelteRelDAL.Daos {
                         entity.Value = @"ab " + DoubleExtension.ToFormattedString(from, format);
                         entity.FromInput = from.ToString(format);
                         entity.ToInput = from.ToString(format);
-                        entity.ToNumber = Convert.ToDouble(1e+100);
+                        entity.ToNumber = 1e+100;
                     } else {
-                        if (to == Convert.ToDouble(1e+100)) {
+                        if (to == 1e+100) {
                             entity.Value = @"ab " + DoubleExtension.ToFormattedString(from, format);
                             entity.FromInput = from.ToString(format);
                             entity.ToInput = from.ToString(format);
-                            entity.ToNumber = Convert.ToDouble(1e+100);
+                            entity.ToNumber = 1e+100;
                         } else {
                             entity.Value = DoubleExtension.ToFormattedString(from, format) + @" bis " + DoubleExtension.ToFormattedString(to, format);
                             entity.FromInput = from.ToString(format);
