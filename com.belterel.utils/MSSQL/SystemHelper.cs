@@ -189,9 +189,9 @@ namespace com.belterel.utils.MSSQL
         }
 
 
-        private static ServerModel CreateModel(string serer, string pass)
+        private static ServerModel CreateModel(string server, string pass)
         {
-            var serverModel = new ServerModel() { ServerName = serer, User = "sa", Password = pass };
+            var serverModel = new ServerModel() { ServerName = server, User = "sa", Password = pass };
             serverModel.Databases = GetAllDatabases(serverModel.ServerName, serverModel.User, serverModel.Password);
             return serverModel;
         }
