@@ -612,16 +612,16 @@ namespace com.belterel.mobilesync.elnevik
       aktText.AppendLine();
       try
       {
-        var user1 = users.FirstOrDefault(s => s.DSN == akt.OwnerDSN);
-        if (user1 != null)
+        var owner = users.FirstOrDefault(s => s.DSN == akt.OwnerDSN);
+        if (owner != null)
         {
-          aktText.AppendLine($"Ersteller: {user1.Name}");
+          aktText.AppendLine($"Ersteller: {owner.Name}");
         }
 
-        var user2 = users.FirstOrDefault(s => s.DSN == akt.ModifierDSN);
-        if (user2 != null)
+        var modifier = users.FirstOrDefault(s => s.DSN == akt.ModifierDSN);
+        if (modifier != null)
         {
-          aktText.AppendLine($"Zuletzt geändert von: {user2.Name}");
+          aktText.AppendLine($"Zuletzt geändert von: {modifier.Name}");
         }
 
         aktText.AppendLine($"Zuletzt geändert am: {akt.Modified}");
